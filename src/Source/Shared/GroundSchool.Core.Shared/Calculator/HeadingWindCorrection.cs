@@ -1,0 +1,53 @@
+namespace GroundSchool.Core.Calculator
+{
+    using System;
+
+    public class HeadingWindCorrection : E6BCalculator
+    {
+        /** \brief A standard calculation for angles
+         *  based on given parameters
+         * 'WindSpeed', 'Wind direction (from)', 'True airspeed', 'Course'
+         *  \param E6BConfiguration
+         *  \return E6bConfiguration
+         */
+		public override E6BConfiguration Calculate(E6BConfiguration e6bc)  
+        {
+            // Calculate angles in radians
+            double heading = ConvertToRadians(e6bc.Course);			    
+			double windDirection = ConvertToRadians(e6bc.WindDirection);
+
+            // Correcting heading calculations
+            double X = (e6bc.WindSpeed / e6bc.Airspeed) * Math.Sin(windDirection - heading);
+            if(Math.Abs(X) > 1) 
+            {
+                e6bc.Heading = 0;
+            }
+
+            // Assing corrected value
+            double newHeading = heading + Math.Asin(X);
+            if(newHeading < 0) 
+            {
+                newHeading += 2*Math.PI;
+            }
+
+            if(newHeading > 2*Math.PI) 
+            {
+                newHeading -= 2*Math.PI;
+            }
+
+            /* * TRUE HEADING* */
+            result.Heading = Math.Round(180 / Math.PI * newHeading);
+
+            /* * GROUND SPEED* */
+            result.GroundSpeed = Math.Round(e6bc.Airspeed * Math.Sqrt(1 - Math.Pow(X, 2)) - (e6bc.WindSpeed * Math.Cos(windDirection - heading)));
+
+            double af = Math.Atan2((e6bc.WindSpeed * Math.Sin(newHeading - windDirection))
+                    , e6bc.Airspeed - (e6bc.WindSpeed * Math.Cos(newHeading - windDirection)));
+
+            /* * WIND CORRECTION * */
+            result.WindCorrection = Math.Round(180 / Math.PI * (af * -1));
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GroundSchool.Core.Contracts.Services
+{
+    using CommonLibrary.Exceptions;
+    using System.Net.Http;
+    using System.Threading.Tasks;
+
+    public interface ISyncCloudService
+    {
+        Task<Result> SyncUserDataAsync();
+    }
+}

@@ -1,0 +1,7 @@
+namespace GroundSchool.Core.Network.Update
+{
+    public interface IDataUpdateMethod
+    {
+        void UpdateDatabase(UpdateConfig config);
+    }
+}

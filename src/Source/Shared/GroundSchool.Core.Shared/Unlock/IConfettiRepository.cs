@@ -1,0 +1,8 @@
+namespace GroundSchool.Core.Unlock
+{
+    public interface IConfettiRepository
+    {
+        void Save(string confetti);
+        string Load();
+    }
+}

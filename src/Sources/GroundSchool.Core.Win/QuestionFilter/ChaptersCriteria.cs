@@ -1,0 +1,52 @@
+using System;
+using System.Linq;
+using CommonLibrary.Extensions;
+using SQLite;
+using GroundSchool.Core.DataModels;
+using GroundSchool.Core.DataModels.UserDatabase;
+
+namespace GroundSchool.Core.QuestionFilter
+{
+	public class ChaptersCriteria : ICriteria
+	{
+		int[] chapterIds;
+		
+		public ChaptersCriteria(int chapterId)
+			: this(new[] { chapterId })
+		{
+		}
+
+		public ChaptersCriteria(int[] chapterIds)
+		{
+			this.chapterIds = chapterIds;
+		}
+		
+		public Question[] MeetCriteria(Question[] questions)
+		{
+			var result = questions;
+			
+			if (questions.Length > 0 && chapterIds.Length > 0)	
+			{
+				var sql = 
+					"SELECT QuestionID" + Environment.NewLine + 
+					"FROM QuestionsTests WHERE" + Environment.NewLine + 
+					"LinkChapter IN (" + 
+					string.Join(",", chapterIds.Select(id => id.ToString()).Distinct().ToArray()) + 
+					")" + Environment.NewLine + 
+					"AND" + Environment.NewLine +
+					"QuestionID IN (" + string.Join<int>(",", questions.Select(x => x.Id).Distinct().ToArray()) + ")";
+					
+				DSGenericRecordList rows = DSDatabase.RunQuery(sql);
+				
+				result = Question.GetList(rows.Select(x => Convert.ToInt32(x["QuestionID"].ToString())).Distinct().ToArray());
+			}
+			else if (chapterIds.Length == 0)
+			{
+				result = new Question[0];
+			}
+
+			return result;
+		}
+	}
+
+}
