@@ -3,7 +3,6 @@ using CommonLibrary.Exceptions;
 using CommonLibrary.Extensions;
 using CommonLibrary.FileSystem;
 using CommonLibrary.Network;
-using CommonLibrary.Security.Cryptography;
 using GroundSchool.Core.Contracts.Services;
 using GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.ViewModels;
@@ -110,7 +109,7 @@ namespace GroundSchool.Core
             DSFile.Copy(DataManager.UserDbName, TelemetryDbName, overwrite: true);
 
             // Re-open database
-            DSDatabase.SetDB(TelemetryDbName, TelemetryDbContext, appDataExclusive: false);
+            DSDatabase.SetDB(TelemetryDbName, TelemetryDbContext, isReadOnly: false);
             foreach (var item in DSDatabase.Context[TelemetryDbContext].RunQuery("SELECT tbl_name FROM sqlite_master WHERE type='table' AND tbl_name<>'sqlite_sequence'"))
             {
                 var tableName = item["tbl_name"].ToString().ToUpperInvariant(); ;

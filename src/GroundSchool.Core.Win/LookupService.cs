@@ -1,4 +1,3 @@
-using CommonLibrary.Security.Cryptography;
 using GroundSchool.Core.DataModels;
 using GroundSchool.Core.QuestionFilter;
 using GroundSchool.Core.Unlock;

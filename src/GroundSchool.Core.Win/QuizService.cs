@@ -3,7 +3,7 @@ using CommonLibrary.Media;
 using GroundSchool.Core.DataModels;
 using GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Ralrevia;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using static GroundSchool.Core.StudyMode;
 
 namespace GroundSchool.Core

@@ -1,5 +1,5 @@
 using CommonLibrary.Media;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 
 namespace GroundSchool.Core
 {

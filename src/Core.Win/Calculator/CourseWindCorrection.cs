@@ -18,6 +18,10 @@ namespace GroundSchool.Core.Calculator
 			{
 				course = course - twoPI;
 			}
+			while (course < 0)
+			{
+				course = course + twoPI;
+			}
 
 			result.Course = Math.Round(180 / Math.PI * course);
 			result.GroundSpeed = Math.Round(Math.Sqrt(Math.Pow(e6bc.WindSpeed, 2.0) + Math.Pow(e6bc.Airspeed, 2.0) - 2.0 * e6bc.WindSpeed * e6bc.Airspeed * Math.Cos(headingAngle - windAngle)));

@@ -1,6 +1,6 @@
 using System;
 using CommonLibrary.Extensions;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using System.IO;
 
 namespace GroundSchool.Core.DataModels

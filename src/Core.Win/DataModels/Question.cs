@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using CommonLibrary.Extensions;
 using GroundSchool.Core.Contracts.Services;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using TinyIoC;
 
 namespace GroundSchool.Core.DataModels

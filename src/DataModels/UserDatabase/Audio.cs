@@ -2,7 +2,7 @@
 
 using System.Collections.Generic;
 using System.Linq;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using CommonLibrary.EncryptorDecryptor;
 using CommonLibrary.FileSystem;
 using SQLite;
@@ -15,6 +15,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase
     [Table("AUDIO")]
     public class Audio
     {
+        public static class AudioStatus { public const int Empty = (int)StatusVariant.Check, NeedDecryption = (int)StatusVariant.Available; }
         public enum StatusVariant
         {
             Check,

@@ -60,7 +60,7 @@ namespace GroundSchool.Core.DataModels
 
         #region Child Properties and Methods
 
-        [Ignore]
+        //[Ignore]
         public Chapter[] Children = new Chapter[0];
 
         [Ignore]

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using CommonLibrary;
 using CommonLibrary.Extensions;
 using CommonLibrary.FileSystem;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using SQLite;
 using GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Unlock;

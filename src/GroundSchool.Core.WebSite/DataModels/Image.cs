@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Globalization;
 using SQLite;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using GroundSchool.Core.Utils;
 
 using CommonLibrary;

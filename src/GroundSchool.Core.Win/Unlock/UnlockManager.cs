@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
+using System.Text.RegularExpressions; using Group = GroundSchool.Core.DataModels.Group;
 using TinyIoC;
 using GroundSchool.Core;
 using GroundSchool.Core.DataModels;
 using CommonLibrary;
 using CommonLibrary.Extensions;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 
 namespace GroundSchool.Core.Unlock
 {

@@ -279,14 +279,14 @@ namespace GroundSchool.Core
         public enum QuestionsToAskOption
         {
             AllFromPool,
-            SelectedNumber
+            SelectedNumber, AllQuestions = AllFromPool
         }
 
         public enum KeepAskingOption
         {
             Continuously,
             UntilEachCorrectOnce,
-            UntilSeenEach
+            UntilSeenEach, UntilAnsweredCorrectlyMin3 = Continuously
         }
 
         public enum ShuffleOption

@@ -1,7 +1,7 @@
 using CommonLibrary.Extensions;
-using GroundSchool.Core.DataModels;
+using GroundSchool.Core.DataModels; using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Ralrevia;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using GroundSchool.Core.Services;
 using GroundSchool.Core.Unlock;
 using System;

@@ -7,7 +7,7 @@ namespace GroundSchool.Core
         {
             Unchecked,
             Checked,
-            PartiallyChecked,
+            PartiallyChecked, Indeterminate = PartiallyChecked,
         }
 
 	/** \brief Defines the type of Cloud actions
@@ -24,7 +24,7 @@ namespace GroundSchool.Core
 	public enum ImageReferOption
 	{
 		DontRefer,
-		Refer
+		Refer, Omit = DontRefer
 	}
 
 	/** \brief Defines the variants for final 'Command' state
@@ -63,7 +63,7 @@ namespace GroundSchool.Core
 	public enum QuestionSelectionMode
 	{
 		Chapter,
-		ACSCode
+		ACSCode, ChapterTestMode = Chapter
 	}
 
 	/** \brief Handles a change of the current quiz
@@ -75,7 +75,7 @@ namespace GroundSchool.Core
 	public enum QuizTypeVariant
     {
         SingleSelect,
-        MultiSelect
+        MultiSelect, QuizByQuestions = SingleSelect
     }
 
     /** \brief Defines the location for saved sessions

@@ -1,4 +1,3 @@
-using Raldavia.XF.Questions;
 using CommonLibrary.FileSystem;
 using CommonLibrary.Extensions;
 using GroundSchool.Core.DataModels;
@@ -8,9 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using CrossConcepts;
 using System.Text;
-using System.Text.RegularExpressions;
+using System.Text.RegularExpressions; using Group = GroundSchool.Core.DataModels.Group;
 
 namespace GroundSchool.Core.Ralrevia
 {

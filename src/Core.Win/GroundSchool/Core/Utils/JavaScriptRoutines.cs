@@ -4,9 +4,9 @@ using System.Text;
 
 namespace GroundSchool.Core.Utils
 {
-    public class JavaScriptRoutines
+    public static class JavaScriptRoutines
     {
-        public static string JsonEscapeString(string original)
+        public static string JsonEscapeString(this string original)
         {
             return JsonEscapeString(original, "\\n");
         }

@@ -5,7 +5,7 @@ using CommonLibrary.Network;
 using GroundSchool.Core.Contracts.Services;
 using GroundSchool.Core.DataModels;
 using GroundSchool.Core.DataModels.UserDatabase;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using GroundSchool.Core.Unlock;
 using System;
 using System.Collections.Generic;
@@ -44,7 +44,7 @@ namespace GroundSchool.Core.Services
                     this.InitializeClient(client);
 
                     MultipartFormDataContent form = new MultipartFormDataContent();
-                    ByteArrayContent content = new ByteArrayContent(DSFile.ReadAllBytes(filePath, SafeStorageFolder.TemporaryData));
+                    ByteArrayContent content = new ByteArrayContent(DSFile.ReadAllBytes(filePath, CommonLibrary.SafeStorageFolder.TemporaryData));
                     content.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = "db", FileName = System.IO.Path.GetFileName(filePath) };
                     form.Add(content);
 

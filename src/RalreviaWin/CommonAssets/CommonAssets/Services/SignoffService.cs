@@ -2,7 +2,7 @@ using CommonLibrary.Exceptions;
 using CommonLibrary.Extensions;
 using GroundSchool.Core.Contracts.Services;
 using GroundSchool.Core.DataModels;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using GroundSchool.Core.Unlock;
 using System;
 using System.Text;

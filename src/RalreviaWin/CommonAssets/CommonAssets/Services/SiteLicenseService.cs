@@ -1,7 +1,7 @@
 using CommonLibrary.Network;
 using GroundSchool.Core.Contracts.Services;
 using GroundSchool.Core.DataModels.UserDatabase;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using GroundSchool.Core.Unlock;
 using System;
 using System.Collections.Generic;
@@ -176,7 +176,7 @@ namespace GroundSchool.Core.Services
 
         private string GetDeviceId()
         {
-            return ((DeviceId.DeviceIdBuilderExtensions.AddMotherboardSerialNumber(DeviceId.DeviceIdBuilderExtensions.AddProcessorId(DeviceId.DeviceIdBuilderExtensions.AddMacAddress(new DeviceId.DeviceIdBuilder())))).ToString());
+            return DeviceId.DeviceIdBuilderExtensions.AddMacAddress(new DeviceId.DeviceIdBuilder()).ToString();
         }
 
         private string GetDeviceName()

@@ -17,15 +17,9 @@ namespace GroundSchool.Core.Calculator
                 temperature = this.FahrenheitToCelsius(temperature);
             }
 
-            // dew point at a given temperature and relative humidity.
-            result.Dewpoint = Math.Round(-42.379 + 2.04901523 * temperature +
-               10.14333127 * e6bc.RelativeHumidity - 0.22475541 * temperature *
-               e6bc.RelativeHumidity - 0.00683783 *
-               Math.Pow(temperature, 2) - 0.05481717 *
-               Math.Pow(e6bc.RelativeHumidity, 2) + 0.00122874 *
-               Math.Pow(temperature, 2) * e6bc.RelativeHumidity + 0.00085282 *
-               temperature * Math.Pow(e6bc.RelativeHumidity, 2) - 0.00000199 *
-               Math.Pow(temperature, 2) * Math.Pow(e6bc.RelativeHumidity, 2));
+            // dew point at a given temperature and relative humidity (Magnus formula, as RelativeHumidity uses).
+            double gamma = Math.Log(e6bc.RelativeHumidity / 100) + 17.27 * temperature / (temperature + 237.3);
+            result.Dewpoint = Math.Round(237.3 * gamma / (17.27 - gamma));
             return result;
         }
     }

@@ -4,7 +4,6 @@ using CommonLibrary.Extensions;
 using GroundSchool.Core.DataModels;
 
 using SQLite;
-using DS.SQLite;
 
 
 namespace GroundSchool.Core.Network.Update

@@ -1,8 +1,7 @@
 using System;
 using CommonLibrary;
 using GroundSchool.Core.DataModels.UserDatabase;
-using GroundSchool.Core.Ralrevia.RalreviaHelper;
-using GroundSchool.Orels.Main.Update.Net.UpdateSteps;
+using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 
 namespace GroundSchool.Core.Network.Update
 {

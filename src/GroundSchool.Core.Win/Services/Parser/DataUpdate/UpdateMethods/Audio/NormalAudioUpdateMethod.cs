@@ -6,7 +6,6 @@ using CommonLibrary.FileSystem;
 using CommonLibrary.Network;
 
 using SQLite;
-using DS.SQLite;
 
 using GroundSchool.Core.DataModels;
 using GroundSchool.Core.DataModels.UserDatabase;

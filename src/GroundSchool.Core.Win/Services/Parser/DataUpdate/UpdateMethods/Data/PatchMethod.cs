@@ -6,7 +6,6 @@ using CommonLibrary.Extensions;
 using CommonLibrary.FileSystem;
 
 using SQLite;
-using DS.SQLite;
 
 namespace GroundSchool.Core.Network.Update
 {

@@ -3,7 +3,6 @@ using CommonLibrary.Network;
 using CommonLibrary.Extensions;
 
 using SQLite;
-using DS.SQLite;
 
 namespace GroundSchool.Core.Network.Update
 {

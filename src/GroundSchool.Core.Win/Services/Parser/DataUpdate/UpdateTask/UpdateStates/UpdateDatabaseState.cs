@@ -4,7 +4,6 @@ using GroundSchool.Core.DataModels;
 using System;
 
 using SQLite;
-using DS.SQLite;
 
 namespace GroundSchool.Core.Network.Update
 {
