@@ -25,6 +25,9 @@ namespace TinyIoC
             lock (factories) factories[typeof(RegisterType)] = () => single.Value;
         }
 
+        /// <summary>Resolves to one instance of the type, made at the first resolve.</summary>
+        public void Register<RegisterType>() where RegisterType : class => Register<RegisterType, RegisterType>();
+
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
         private object Resolve(Type type)
