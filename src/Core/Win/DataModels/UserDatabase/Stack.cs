@@ -191,7 +191,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase
         {
             var stack = ForQuestionId(questionId, sessionId, userId);
 
-            if (stack.StackNumber < MinStackNumber || stack.StackNumber > MaxStackNumber) return;
+            if (stackNumber < MinStackNumber || stackNumber > MaxStackNumber) return;
 
             stack.StackNumber = stackNumber;
             DSDatabase.Context["USER"].Save(stack);
