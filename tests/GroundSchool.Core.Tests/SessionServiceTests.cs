@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using GroundSchool.Core.Contracts.Services;
 using GroundSchool.Core.DataModels;
+using GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Ralrevia;
 using TinyIoC;
 using Xunit;
@@ -81,14 +82,19 @@ namespace GroundSchool.Core.Tests
         }
 
         [Fact]
-        public async Task ASessionWithoutQuestionsOrNotSavedHereDoesNotLoad()
+        public async Task ASessionWithoutQuestionsNotSavedHereOrOfAnotherUserDoesNotLoad()
         {
             var empty = await Service.SaveAsync(SessionManager.Current);
             Assert.Equal(RalreviaHelper.TextConstants.SESSION_WITHOUT_QUESTIONS, (await Service.LoadAsync(empty)).Error);
 
-            // Any other id is looked for among the cloud sessions, which stop at the unlock gate while locked.
+            // Any other id, or a session of another user, is looked for among the cloud sessions,
+            // which stop at the unlock gate while locked.
             Assert.True(Service.IsCloudSession(empty + 1));
             Assert.Equal(RalreviaHelper.TextConstants.CLOUD_SESSION_DEMO_MESSAGE, (await Service.LoadAsync(empty + 1)).Error);
+            var studied = await Service.SaveAsync(Studied());
+            UserSetting.CurrentUserId = 5;
+            Assert.Empty(await Service.GetLocalListAsync());
+            Assert.Equal(RalreviaHelper.TextConstants.CLOUD_SESSION_DEMO_MESSAGE, (await Service.LoadAsync(studied)).Error);
         }
     }
 }
