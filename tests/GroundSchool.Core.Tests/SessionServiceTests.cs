@@ -61,14 +61,15 @@ namespace GroundSchool.Core.Tests
         {
             var session = Studied();
             session.StudyMode = new LearningMode();
+            session.EnabledStacks = new List<int> { 2, 4 };
             SessionManager.SaveDefault();
             SessionManager.Autosave();
 
             SessionManager.LoadDefault();
             var loaded = SessionManager.Current;
             Assert.NotSame(session, loaded);
-            Assert.Equal(new object[] { StudyMode.Variant.Learning, 1, 0, 0, 0 },
-                new object[] { StudyMode.GetStudyModeVariant(loaded.StudyMode), loaded.ChapterIds.Single(), loaded.Questions.Length, loaded.Quizes.Count, loaded.Position });
+            Assert.Equal(new object[] { StudyMode.Variant.Learning, "2,4", 1, 0, 0, 0 }, new object[] { StudyMode.GetStudyModeVariant(loaded.StudyMode),
+                string.Join(",", loaded.EnabledStacks), loaded.ChapterIds.Single(), loaded.Questions.Length, loaded.Quizes.Count, loaded.Position });
 
             Assert.True(SessionManager.IsAutosaveExists);
             Assert.Empty(await Service.GetLocalListAsync());
