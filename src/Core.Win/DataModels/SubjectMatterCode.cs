@@ -61,7 +61,7 @@ namespace GroundSchool.Core.DataModels
 
             return DSDatabase.RunQuery<SubjectMatterCode>(baseSqlQuery + Environment.NewLine +
                                                   "WHERE" + Environment.NewLine +
-                                                  ors.ToString() + Environment.NewLine +
+                                                  "(" + ors.ToString() + ")" + Environment.NewLine +
                                                   "AND ISLSC=1", names.Cast<object>().ToArray());
         }
         public static SubjectMatterCode GetById(int pId)
