@@ -9,6 +9,15 @@ namespace GroundSchool.Core.Tests
 {
     public class QuestionBankTests : StartedTest
     {
+        /// <summary>Adds question 21 (answers 211..213, correct 212) as the Spanish version of question 20.</summary>
+        internal static void LinkSpanishQuestion21To20()
+        {
+            TestHost.MainSql("CREATE TABLE LanguageLinked (QuestionID INTEGER NOT NULL, ChainID INTEGER NOT NULL, Language TEXT NOT NULL)");
+            TestHost.MainSql("INSERT INTO LanguageLinked VALUES (20, 1, 'ENGLISH'), (21, 1, 'SPANISH')");
+            TestHost.MainSql("INSERT INTO Questions (QuestionID, QuestionText, Explanation) VALUES (21, 'Las cuatro fuerzas son', 'Sustentacion, peso, empuje y resistencia.')");
+            TestHost.MainSql("INSERT INTO Answers (AnswerID, QuestionID, AnswerText, IsCorrect, SortBy) VALUES (211, 21, 'a', 0, 1), (212, 21, 'b', 1, 2), (213, 21, 'c', 0, 3)");
+        }
+
         [Fact]
         public void TheSampleBankIsBrowsedFromGroupToAnswers()
         {
@@ -91,10 +100,7 @@ namespace GroundSchool.Core.Tests
         [Fact]
         public void ALanguageLinkedTableGivesTheQuestionAndItsAnswersInTheChosenLanguage()
         {
-            TestHost.MainSql("CREATE TABLE LanguageLinked (QuestionID INTEGER NOT NULL, ChainID INTEGER NOT NULL, Language TEXT NOT NULL)");
-            TestHost.MainSql("INSERT INTO LanguageLinked VALUES (20, 1, 'ENGLISH'), (21, 1, 'SPANISH')");
-            TestHost.MainSql("INSERT INTO Questions (QuestionID, QuestionText, Explanation) VALUES (21, 'Las cuatro fuerzas son', 'Sustentacion, peso, empuje y resistencia.')");
-            TestHost.MainSql("INSERT INTO Answers (AnswerID, QuestionID, AnswerText, IsCorrect, SortBy) VALUES (211, 21, 'a', 0, 1), (212, 21, 'b', 1, 2), (213, 21, 'c', 0, 3)");
+            LinkSpanishQuestion21To20();
             var languages = TinyIoCContainer.Current.Resolve<ILanguageService>();
 
             Assert.True(languages.IsMultiLanguage);
