@@ -106,7 +106,7 @@ namespace GroundSchool.Core
             
             SignoffService signoff = new SignoffService();
             resultDetails.AppendFormat(" simulated=\"{0}\"", (signoff.IsSimulatedTest(SessionManager.Current) ? "yes" : "no"));
-            resultDetails.AppendFormat(" duration=\"{0}\"", quizResult.ElapsedTime.Seconds);
+            resultDetails.AppendFormat(" duration=\"{0}\"", (int)quizResult.ElapsedTime.TotalSeconds);
             resultDetails.AppendFormat(" score=\"{0}\"", quizResult.Score);
             resultDetails.AppendFormat(" sequence=\"{0}\"", quizResult.Sequence);
             resultDetails.Append(">");

@@ -13,7 +13,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase.RawSql
 			long resultId = DSDatabase.GetUniqueId();
 
 			DSDatabase.Context["USER"].ExecuteNonQuery("INSERT INTO RESULT (ID, TESTID, GROUPID, APPID, APPUSERID, TITLE, SCORE, DURATION, ISSIMULATED, SEQUENCE, DATE, SYNCHRONIZED) VALUES(?,?,?,?,?,?,?,?,?,?,?,?)",
-				resultId, SessionManager.Current.TestId, SessionManager.Current.GroupId, Setting.VersionId, UserSetting.CurrentUserId, quizResult.Title, quizResult.Score, quizResult.ElapsedTime.Seconds, SessionManager.Current.StudyMode.IsSimulatedTest ? 1 : 0, quizResult.Sequence, DateTime.UtcNow, 0
+				resultId, SessionManager.Current.TestId, SessionManager.Current.GroupId, Setting.VersionId, UserSetting.CurrentUserId, quizResult.Title, quizResult.Score, (int)quizResult.ElapsedTime.TotalSeconds, SessionManager.Current.StudyMode.IsSimulatedTest ? 1 : 0, quizResult.Sequence, DateTime.UtcNow, 0
 			);
 
 			List<string> insertStatements = new List<string>();
