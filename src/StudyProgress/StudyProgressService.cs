@@ -235,9 +235,9 @@ namespace GroundSchool.Core.StudyProgress
             var arrResult = new List<int>();
             var arrCalcCount = sequence.Length - sampleSize;
 
-            for (var i = 0; i < arrCalcCount; i++)
+            for (var i = 0; i <= arrCalcCount; i++)
             {
-                arrResult.Add(CalculateScoreOnSample(sequence.Substring(i + 1, sampleSize)));
+                arrResult.Add(CalculateScoreOnSample(sequence.Substring(i, sampleSize)));
             }
 
             return arrResult.ToArray();
