@@ -65,7 +65,8 @@ namespace GroundSchool.Core.Tests
             Assert.Equal(new[] { "Aerodynamics Only 3 in demo mode", "Weather Only 1 in demo mode", "Navigation 0 in demo mode" },
                          chapters.Select(c => c.FormattedName).ToArray());
             Assert.Equal(new[] { 1, 2, 3 }, Chapter.GetIdsForSelectedOptions());
-            Assert.Equal(-1, chapters[0].Score);
+            Assert.Equal("{\"id\":3,\"name\":\"Navigation\",\"formattedName\":\"Navigation 0 in demo mode\",\"questionCountText\":\"0 in demo mode\"," +
+                         "\"groupId\":1,\"parentId\":0,\"score\":-1,\"children\":[]}", chapters[2].ToJson());
         }
 
         [Fact]
