@@ -78,7 +78,7 @@ namespace GroundSchool.Core
 
         public async Task<Result> SendAsync()
         {
-            if (HasRecords && reachbility.IsHostReachable("http://www.examtrainer.example/"))
+            if (HasRecords && reachbility.IsHostReachable(DataModels.Setting.ServerUrl("http://www.examtrainer.example/")))
             {
                 Compression.ZipFile(CreateDbForTelemetry(), TelemetryDbZippedName);
 

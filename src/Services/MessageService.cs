@@ -32,7 +32,7 @@ namespace GroundSchool.Core.Services
                         { new StringContent(json), "p" }
                     };
 
-                    var url = "https://www.messages.example/script/appmessages/default.aspx";
+                    var url = Setting.ServerUrl("https://www.messages.example/script/appmessages/default.aspx");
 
                     var response = await client.PostAsync(url, content);
 

@@ -287,6 +287,12 @@ namespace GroundSchool.Core.DataModels
             }
         }
 
+        public static string ServerUrl(string url)
+        {
+            var serverUrl = GetSettingValue("AppServerURL", "");
+            return string.IsNullOrWhiteSpace(serverUrl) ? url : System.Text.RegularExpressions.Regex.Replace(url, "^[a-z]+://[^/]+", serverUrl.TrimEnd('/'));
+        }
+
         public static bool ShouldDecryptContent => !VersionId.Equals(26);
 
         public static bool MoreThanOneGroupPerApp => TextConstants.AVAILABLE_GROUPS.Length > 1;

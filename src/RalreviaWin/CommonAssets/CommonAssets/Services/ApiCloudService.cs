@@ -32,7 +32,7 @@ namespace GroundSchool.Core.Services
 
         public async Task<Result<string>> CallApiAsync(string filePath, CloudAction action, Func<HttpResponseMessage, Result<string>> responseHandler)
         {
-            if (!this.reachability.IsHostReachable("http://www.examprep.example/"))
+            if (!this.reachability.IsHostReachable(Setting.ServerUrl("http://www.examprep.example/")))
             {
                 return Result.Fail<string>(TextConstants.CLOUD_REACHABILITY_MESSAGE);
             }
@@ -60,7 +60,7 @@ namespace GroundSchool.Core.Services
 
         public async Task<Result<string>> CallApiAsync(CloudAction action, Func<HttpResponseMessage, Result<string>> responseHandler, Dictionary<string, string> parameters = null)
         {
-            if (!this.reachability.IsHostReachable("http://www.examprep.example/"))
+            if (!this.reachability.IsHostReachable(Setting.ServerUrl("http://www.examprep.example/")))
             {
                 return Result.Fail<string>(TextConstants.CLOUD_REACHABILITY_MESSAGE);
             }
@@ -101,7 +101,7 @@ namespace GroundSchool.Core.Services
             {
                 return Result.Combine(results);
             }
-            else if (!this.reachability.IsHostReachable("http://www.examprep.example/"))
+            else if (!this.reachability.IsHostReachable(Setting.ServerUrl("http://www.examprep.example/")))
             {
                 return Result.Fail(TextConstants.CLOUD_REACHABILITY_MESSAGE);
             }
@@ -112,7 +112,7 @@ namespace GroundSchool.Core.Services
 
         private void InitializeClient(HttpClient client)
         {
-            client.BaseAddress = new Uri("https://www.vendor.example/script/cloudsync/");
+            client.BaseAddress = new Uri(Setting.ServerUrl("https://www.vendor.example/script/cloudsync/"));
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("*/*"));
         }

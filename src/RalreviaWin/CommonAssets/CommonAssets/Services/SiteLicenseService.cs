@@ -17,7 +17,7 @@ namespace GroundSchool.Core.Services
         private ISettingCloudService settingCloudService;
         private IDataService dataService;
         private Reachability reachability;
-        private string baseUrl = "https://vendor.example/sitelicenseconsole/api";
+        private string baseUrl = DataModels.Setting.ServerUrl("https://vendor.example/sitelicenseconsole/api");
 
         public SiteLicenseService(IAccountService accountService,
                                   ISyncCloudService syncCloudService,
@@ -105,7 +105,7 @@ namespace GroundSchool.Core.Services
 
         public async Task<CommonLibrary.Exceptions.Result> CanUseAppAsync()
         {
-            if (!this.reachability.IsHostReachable("http://www.examprep.example/"))
+            if (!this.reachability.IsHostReachable(DataModels.Setting.ServerUrl("http://www.examprep.example/")))
             {
                 return CommonLibrary.Exceptions.Result.Fail(TextConstants.SITE_LICENSE_VERSION_REQUIRE_INTERNET);
             }
@@ -125,7 +125,7 @@ namespace GroundSchool.Core.Services
 
         public async Task<CommonLibrary.Exceptions.Result> RegisterSeatAsync()
         {
-            if (!this.reachability.IsHostReachable("http://www.examprep.example/"))
+            if (!this.reachability.IsHostReachable(DataModels.Setting.ServerUrl("http://www.examprep.example/")))
             {
                 return CommonLibrary.Exceptions.Result.Fail(TextConstants.SITE_LICENSE_VERSION_REQUIRE_INTERNET);
             }

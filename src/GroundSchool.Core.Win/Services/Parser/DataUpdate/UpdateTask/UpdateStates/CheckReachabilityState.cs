@@ -23,7 +23,7 @@ namespace GroundSchool.Core.Network.Update
 
                 var reachability = TinyIoCContainer.Current.Resolve<Reachability>();
 
-                if(reachability.IsHostReachable("http://www.update-server.example/"))
+                if(reachability.IsHostReachable(DataModels.Setting.ServerUrl("http://www.update-server.example/")))
                 {
                     if (!updateTask.IsCancelled)
                     {

@@ -13,7 +13,7 @@ namespace GroundSchool.Core.Network.Update
 
 		public UpdateUrl()
 		{
-			updateUrlBuilder = new StringBuilder(updatesBaseUrl);
+			updateUrlBuilder = new StringBuilder(Setting.ServerUrl(updatesBaseUrl));
 			AddParameter("appid", Setting.VersionId);
 		}
 
