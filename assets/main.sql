@@ -170,6 +170,10 @@ INSERT INTO TextConst (ConstName, ConstValue, GroupID, TestID) VALUES
   ('ALLOWED_MINUTES',     '120', 0, 0),
   ('PASSINGPERCENTAGE',   '70',  0, 0),
   ('AUDIO_ENABLED',       '0',   0, 0);
+-- the closing messages of a data update (UpdateTask.CompleteUpdate)
+INSERT INTO TextConst (ConstName, ConstValue, GroupID, TestID) VALUES
+  ('UPDATE_SUCCESSFULL', 'Your data has been updated.', 0, 0),
+  ('DATA_IS_UPTODATE',   'Your data is up to date.',    0, 0);
 
 INSERT INTO Chapters (ChapterID, ChapterName, GroupID, ParentID, SortBy) VALUES
   (1, 'Aerodynamics', 1, 0, 1),

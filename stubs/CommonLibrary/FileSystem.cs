@@ -39,7 +39,8 @@ namespace CommonLibrary.FileSystem
             }
         }
 
-        public static long GetFileSize(string path) => new FileInfo(path).Length;
+        /// <summary>The size of the file, 0 when there is none (AudioCriteria asks for the audio of every question).</summary>
+        public static long GetFileSize(string path) => File.Exists(path) ? new FileInfo(path).Length : 0;
 
         public static byte[] ReadAllBytes(string path, SafeStorageFolder folder) => File.ReadAllBytes(path);
 
