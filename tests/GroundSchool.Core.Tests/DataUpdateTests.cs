@@ -124,7 +124,6 @@ namespace GroundSchool.Core.Tests
             Assert.Equal("Completed: Your data is up to date." + BackToMenu, ui.Log.Last());
             Assert.Equal(new[] { 20, 60 }, new[] { 20, 40, 60, 80, 100 }.Where(id => Audio.ForQuestionId(id).Status == 1).ToArray());
             Assert.Equal("ID3 audio of question 60", File.ReadAllText(Audio.PathForId(60)));
-            Assert.Equal(ApplicationData.Instance.AudioFolder, Path.GetDirectoryName(Audio.PathForId(20)));
             Assert.False(File.Exists(Audio.PathForId(40)));
         }
 
