@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using GroundSchool.Core.Contracts.Services;
 using GroundSchool.Core.DataModels;
 using GroundSchool.Core.DataModels.UserDatabase;
@@ -77,31 +74,22 @@ namespace GroundSchool.Core.Tests
         }
 
         [Fact]
-        public async Task ASharedResultReportsItsWholeDuration()
+        public void ASharedResultReportsItsWholeDuration()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/share/");
-            listener.Start();
-            var received = Task.Run(() =>
+            using (var server = new StandIn.StandInServer(TestHost.NewFolder()))
             {
-                var context = listener.GetContext();
-                var buffer = System.Text.Encoding.UTF8.GetBytes("Thank you");
-                context.Response.OutputStream.Write(buffer, 0, buffer.Length);
-                context.Response.Close();
-                return Uri.UnescapeDataString(context.Request.Url.Query);
-            });
-            TestHost.MainSql("INSERT INTO tblSettings (SName, SValue) VALUES ('AppShareResultsUrl', ?)", $"http://127.0.0.1:{port}/share/");
-            Setting.ResetMemoization();
-            UserSetting.Email = "pilot@example.com";
+                TestHost.MainSql("INSERT INTO tblSettings (SName, SValue) VALUES ('AppShareResultsUrl', ?)", server.Url + "/script/studystatus.asp");
+                Setting.ResetMemoization();
+                UserSetting.Email = "a@b.co";
 
-            StudyStatus.ShareResult(1, PerfectRunOnChapter1());
-            listener.Stop();
+                StudyStatus.ShareResult(1, PerfectRunOnChapter1());
 
-            Assert.Contains(" duration=\"125\" score=\"100\" sequence=\"11111\">", await received);
+                using (var db = new SQLite.SQLiteConnection(server.StorePath))
+                {
+                    Assert.Equal("97.64.98.46.99.111 Private Pilot Airplane - PAR 100", db.ExecuteScalar<string>("SELECT Uc||' '||TestName||' '||Score FROM Reports"));
+                    Assert.Contains(" duration=\"125\" score=\"100\" sequence=\"11111\">", db.ExecuteScalar<string>("SELECT Details FROM Reports"));
+                }
+            }
         }
     }
 }
