@@ -30,7 +30,7 @@ namespace GroundSchool.Core.Tests
 
         private static T Resolve<T>() where T : class => TinyIoCContainer.Current.Resolve<T>();
 
-        /// <summary>Runs SQL on the server's store; answers the rows, columns joined by spaces, rows by " | ".</summary>
+        /// <summary>Runs SQL on the server's store; answers the column V of the rows, joined by " | ".</summary>
         private string Server(string sql, params object[] args)
         {
             using (var db = new SQLiteConnection(server.StorePath))
