@@ -46,6 +46,7 @@ namespace GroundSchool.StandIn
             }
             else if (query["initial"] == "1")
             {
+                PublishRelease();
                 Send(context, 200, File.ReadAllBytes(MainDbPath));
             }
             else if (query["lu"] != null)

@@ -54,9 +54,10 @@ namespace GroundSchool.Core.Tests
         }
 
         [Fact]
-        public void AReplaceCopiesTheServersMainDatabaseOverTheOwn()
+        public void AReplaceCopiesTheServersMainDatabaseOverTheOwnAndALaterPatchDeletesWhatItBrought()
         {
             ServerSql("UPDATE Questions SET QuestionText='Replaced' WHERE QuestionID=20",
+                      "INSERT INTO Answers (AnswerID, QuestionID, AnswerText, IsCorrect, SortBy) VALUES (204, 20, 'd', 0, 4)",
                       "UPDATE tblSettings SET SValue='3/1/2024 12:00:00 AM' WHERE SName='AppDateOfRelease'");
 
             Update(replace: true);
@@ -64,8 +65,18 @@ namespace GroundSchool.Core.Tests
             Assert.Contains("Working: Replacing database...", ui.Log);
             Assert.Equal("Completed: Your data has been updated." + BackToMenu, ui.Log.Last());
             Assert.Equal("Replaced", Question.GetById(20).GetText());
+            Assert.Equal(new[] { 201, 202, 203, 204 }, Answer.GetListByQuestionId(20).Select(a => a.Id).ToArray());
             Assert.Equal(new DateTime(2024, 3, 1), Setting.DateOfRelease);
             Assert.Equal("", Setting.GetSettingValue("AppServerURL", ""));
+
+            ServerSql("DELETE FROM Answers WHERE AnswerID=204",
+                      "UPDATE tblSettings SET SValue='4/1/2024 12:00:00 AM' WHERE SName='AppDateOfRelease'");
+            TestHost.MainSql("INSERT INTO tblSettings (SName, SValue) VALUES ('AppServerURL', ?)", server.Url);
+
+            Update();
+
+            Assert.Equal(new[] { 201, 202, 203 }, Answer.GetListByQuestionId(20).Select(a => a.Id).ToArray());
+            Assert.Equal(new DateTime(2024, 4, 1), Setting.DateOfRelease);
         }
 
         [Fact]
