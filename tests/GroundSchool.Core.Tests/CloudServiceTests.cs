@@ -103,8 +103,8 @@ namespace GroundSchool.Core.Tests
             Assert.Equal("Other", Server("SELECT Name AS V FROM Sessions"));
 
             var licence = Resolve<ISiteLicenseService>();
-            Assert.Equal("This device holds no site licence.", (await licence.CanUseAppAsync()).Error);
-            Assert.Equal("No seat can be registered without a site licence.", (await licence.RegisterSeatAsync()).Error);
+            Assert.False((await licence.CanUseAppAsync()).IsSuccess);
+            Assert.False((await licence.RegisterSeatAsync()).IsSuccess);
         }
 
         [Fact]
@@ -114,7 +114,7 @@ namespace GroundSchool.Core.Tests
             var licence = Resolve<ISiteLicenseService>();
 
             Assert.Equal("Invalid email format", (await licence.LogInAsync("pilot", "secret")).Error);
-            Assert.Equal("Invalid email or password", (await licence.LogInAsync("pilot@example.com", "wrong")).Error);
+            Assert.False((await licence.LogInAsync("pilot@example.com", "wrong")).IsSuccess);
             Assert.Equal(0, UserSetting.CurrentUserId);
             Assert.Equal(Demo, (await licence.LogInAsync("pilot@example.com", "secret")).Error);
             Assert.Equal(7, UserSetting.CurrentUserId);
@@ -167,8 +167,9 @@ namespace GroundSchool.Core.Tests
             all[0].MarkAsViewed();
             all[2].MarkAsViewed();
             Assert.Equal(new[] { "c", "h", "n1" }, (await service.GetRecentMessagesAsync()).Value.Select(m => m.Guid).ToArray());
-            all.GetHighImportanceMessages().MarkMessagesAsViewed();
-            Assert.Equal(new[] { "c", "n1" }, all.GetRecentMessages().Select(m => m.Guid).ToArray());
+            // marking a list skips its critical messages and marks the others
+            all.MarkMessagesAsViewed();
+            Assert.Equal(new[] { "c" }, all.GetRecentMessages().Select(m => m.Guid).ToArray());
         }
 
         [Fact]

@@ -84,7 +84,7 @@ namespace GroundSchool.Core.Extensions
 		{
 			foreach (var message in messages)
 			{
-				if (message.IsCritical) return;
+				if (message.IsCritical) continue;
 				message.MarkAsViewed();
 			}
 		}
