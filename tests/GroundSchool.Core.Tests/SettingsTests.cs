@@ -41,17 +41,15 @@ namespace GroundSchool.Core.Tests
         public void AMenuStructureInTextConstReplacesTheDefault()
         {
             TestHost.MainSql("INSERT INTO TextConst (ConstName, ConstValue) VALUES ('MAIN_MENU_STRUCTURE', ?)",
-                             "MENU_ICON_6|AVIATION_LIBRARY_TITLE|AVIATION_LIBRARY_ACTION|IOS,ANDROID\r\n\r\nMENU_ICON_1|OTHER_TITLE|NO_SUCH_ACTION");
+                             "MENU_ICON_6|AVIATION_LIBRARY_TITLE|AVIATION_LIBRARY_ACTION|IOS,ANDROID\r\n\r\nMENU_ICON_5|CLOUD_TITLE|DAUNTLESS_CLOUD_ACTION\r\nMENU_ICON_1|OTHER_TITLE|NO_SUCH_ACTION");
             RalreviaHelper.ResetMemoization();
             Setting.ResetMemoization();
 
             var items = Setting.MenuItems.ToList();
 
-            Assert.Equal(2, items.Count);
-            Assert.Equal(MenuAction.AviationLibrary, items[0].Action);
+            Assert.Equal(new[] { MenuAction.AviationLibrary, MenuAction.DauntlessCloud, MenuAction.PrepareForTest }, items.Select(i => i.Action).ToArray());
             Assert.Equal(new[] { TargetPlatform.iOS, TargetPlatform.Android }, items[0].Platforms.ToArray());
-            Assert.Equal(MenuAction.PrepareForTest, items[1].Action);
-            Assert.Equal("{\"iconConstantName\":\"MENU_ICON_1\",\"labelConstantName\":\"OTHER_TITLE\",\"action\":0,\"platforms\":[0,1,2,3,4]}", items[1].ToJson());
+            Assert.Equal("{\"iconConstantName\":\"MENU_ICON_1\",\"labelConstantName\":\"OTHER_TITLE\",\"action\":0,\"platforms\":[0,1,2,3,4]}", items[2].ToJson());
         }
 
         [Fact]

@@ -103,6 +103,7 @@ namespace GroundSchool.Core.Classes
 				case "AVIATION_LIBRARY_ACTION":
 					return MenuAction.AviationLibrary;
 
+				case "DAUNTLESS_CLOUD_ACTION":
 				case "RALDAVIA_CLOUD_ACTION":
 					return MenuAction.DauntlessCloud;
 
