@@ -1,7 +1,8 @@
 using CommonLibrary;
 using CommonLibrary.Extensions;
 using CommonLibrary.Timer;
-using GroundSchool.Core.DataModels; using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
+using GroundSchool.Core.DataModels;
+using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Utils;
 using Newtonsoft.Json;
 using System;

@@ -1,7 +1,8 @@
 using System;
 using Newtonsoft.Json;
 using GroundSchool.Core.Utils;
-using GroundSchool.Core.DataModels; using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
+using GroundSchool.Core.DataModels;
+using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
 using CommonLibrary.Extensions;
 
 namespace GroundSchool.Core

@@ -1,5 +1,6 @@
 using GroundSchool.Core.Contracts.Services;
-using GroundSchool.Core.DataModels; using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
+using GroundSchool.Core.DataModels;
+using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Unlock;
 using GroundSchool.Core.Ralrevia;
 using TinyIoC;

@@ -60,7 +60,6 @@ namespace GroundSchool.Core.DataModels
 
         #region Child Properties and Methods
 
-        //[Ignore]
         public Chapter[] Children = new Chapter[0];
 
         [Ignore]

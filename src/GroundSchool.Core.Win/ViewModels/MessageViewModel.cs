@@ -1,7 +1,8 @@
 using CommonLibrary;
 using System;
 using System.Linq;
-using GroundSchool.Core.DataModels; using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
+using GroundSchool.Core.DataModels;
+using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
 using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 
 namespace GroundSchool.Core.ViewModels

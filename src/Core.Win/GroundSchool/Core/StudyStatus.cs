@@ -1,5 +1,6 @@
 using CommonLibrary.Extensions;
-using GroundSchool.Core.DataModels; using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
+using GroundSchool.Core.DataModels;
+using UserDatabase = GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Ralrevia;
 using static GroundSchool.Core.Ralrevia.RalreviaHelper;
 using GroundSchool.Core.Services;

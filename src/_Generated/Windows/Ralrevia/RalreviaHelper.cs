@@ -8,7 +8,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions; using Group = GroundSchool.Core.DataModels.Group;
+using System.Text.RegularExpressions;
+using Group = GroundSchool.Core.DataModels.Group;
 
 namespace GroundSchool.Core.Ralrevia
 {
