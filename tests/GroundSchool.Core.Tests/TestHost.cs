@@ -9,8 +9,12 @@ namespace GroundSchool.Core.Tests
     {
         static TestHost()
         {
-            // Mono keeps the registry in files: the tests keep theirs apart from the user's.
+            // Mono keeps the registry in files: the tests keep theirs apart from the user's. LocalMachine follows
+            // MONO_REGISTRY_PATH; CurrentUser lies under the home folder, which Mono reads once, so its store is set here.
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", NewFolder());
+            typeof(Microsoft.Win32.RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler")
+                .GetField("user_store", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, NewFolder());
         }
 
         public static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "groundschool-tests", Guid.NewGuid().ToString("N"))).FullName;

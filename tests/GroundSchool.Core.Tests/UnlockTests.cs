@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Ralrevia;
 using GroundSchool.Core.Unlock;
@@ -38,6 +40,8 @@ namespace GroundSchool.Core.Tests
             unlock.ProcessConfetti("&lt;CONFETTI&gt; 4 1 &lt;/CONFETTI&gt;");
             Assert.Equal("41", Registry.Load());
             Assert.False(unlock.IsCurrentGroupUnlocked);
+            // stored in the tests' own registry, not in the user's
+            Assert.False(Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "registry", "CurrentUser", "software", "vb and vba program settings")));
 
             using (var server = new StandInServer(TestHost.NewFolder()))
             {
