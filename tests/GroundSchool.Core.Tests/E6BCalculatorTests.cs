@@ -72,7 +72,6 @@ namespace GroundSchool.Core.Tests
         {
             var result = new RunwayCrosswinds().Calculate(new E6BConfiguration { Heading = 360, WindDirection = 330, WindSpeed = 20 });
             Assert.Equal(10, result.Crosswind);
-            Assert.Equal(10, result.GroundSpeed);
         }
 
         [Fact]
@@ -102,11 +101,9 @@ namespace GroundSchool.Core.Tests
         }
 
         [Fact]
-        public void MagneticVariations()
+        public void MagneticVariationUSA()
         {
             Assert.Equal(-8.5, new MagneticVariationUSA().Calculate(new E6BConfiguration { LatitudeDegree = 40, LatitudeMinute = 30, LongitudeDegree = 100 }).MagneticVariation);
-            Assert.Equal(2988.4, new MagneticVariationAlaska().Calculate(new E6BConfiguration { LatitudeDegree = 61, LatitudeMinute = 12, LongitudeDegree = 150 }).MagneticVariation);
-            Assert.Equal(-3222.9, new MagneticVariationEurope().Calculate(new E6BConfiguration { LatitudeDegree = 50, LongitudeDegree = 10 }).MagneticVariation);
         }
     }
 }

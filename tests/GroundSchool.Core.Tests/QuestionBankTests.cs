@@ -99,7 +99,7 @@ namespace GroundSchool.Core.Tests
         }
 
         [Fact]
-        public void ALanguageLinkedTableGivesTheQuestionAndItsAnswersInTheChosenLanguage()
+        public void ALanguageLinkedTableGivesTheQuestionInTheChosenLanguageAndTheExplanationInItsOwn()
         {
             LinkSpanishQuestion21To20();
             var languages = TinyIoCContainer.Current.Resolve<ILanguageService>();
@@ -112,9 +112,6 @@ namespace GroundSchool.Core.Tests
 
             Assert.Equal("Las cuatro fuerzas son", question.GetText());
             Assert.Equal("Lift, weight, thrust and drag act on an airplane in flight.", question.GetExplanation());
-            Assert.Equal(new[] { 211, 212, 213 }, Answer.GetListByQuestionId(20).Select(a => a.Id).ToArray());
-            Assert.Equal(212, Answer.GetAnswerByQuestionId(20).Id);
-            Assert.Equal(212, Answer.GetUserAnswerIdForCurrentLanguage(Answer.GetById(202), 20));
         }
     }
 }

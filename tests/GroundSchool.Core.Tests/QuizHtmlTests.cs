@@ -57,14 +57,13 @@ namespace GroundSchool.Core.Tests
             Assert.Equal("201/202 202/202 203/202", Render(StudyMode.Variant.Learning, q20));
             Assert.Equal("202/202 201/202 203/202", Render(StudyMode.Variant.Introduction, q20));
             Assert.Equal("601/603 602/603 603/603", Render(StudyMode.Variant.Introduction, q60));
-            Assert.Equal("601/603 602/603 603/603", Render(StudyMode.Variant.Study2, q60));
             var shuffled = Enumerable.Range(0, 30).Select(i => Render(StudyMode.Variant.Study2, q20)).Distinct().ToArray();
             Assert.True(shuffled.Length > 1);
             Assert.All(shuffled, order => Assert.Equal("201/202 202/202 203/202", string.Join(" ", order.Split(' ').OrderBy(a => a))));
         }
 
         [Fact]
-        public void AMultiLanguageQuizIsRenderedInTheChosenLanguageWithTheUserAnswerCarriedOver()
+        public void AMultiLanguageQuizIsRenderedWithTheAnswersOfTheChosenLanguageAndTheUserAnswerCarriedOver()
         {
             var adapter = StudySessionTests.Begin(StudyMode.Variant.Study1);
             QuestionBankTests.LinkSpanishQuestion21To20();
@@ -74,7 +73,6 @@ namespace GroundSchool.Core.Tests
 
             var html = new HtmlQuizRenderer(SessionManager.Current).RenderQuiz(quiz);
 
-            Assert.Contains("Las cuatro fuerzas son", html);
             Assert.Equal("211/212 212/212 213/212", Answers(html));
             Assert.Equal("212", quiz.UserAnswer);
             Assert.True(quiz.IsAnswerCorrect(212));

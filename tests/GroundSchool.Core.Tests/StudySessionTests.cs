@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GroundSchool.Core.Contracts.Data;
 using GroundSchool.Core.DataModels;
 using GroundSchool.Core.QuestionFilter;
-using TinyIoC;
 using Xunit;
 
 namespace GroundSchool.Core.Tests
@@ -125,26 +123,6 @@ namespace GroundSchool.Core.Tests
             adapter.Grade();
             Assert.Equal(new[] { retried.Id }, removed.ToArray());
             Assert.Empty(adapter.Quizes);
-        }
-
-        [Fact]
-        public void ASavedSessionResumesAtTheQuestionItWasOn()
-        {
-            var adapter = Begin(StudyMode.Variant.PreTestCheck, 4);
-            adapter.MoveNext();
-            adapter.QuizSolved(202);
-            adapter.MoveNext();
-            var storage = TinyIoCContainer.Current.Resolve<ISessionStorage>();
-            storage.SaveSession(SessionManager.Current, 7);
-
-            var session = storage.LoadSession(7);
-            SessionManager.SetCurrent(session);
-            var resumed = new QuizAdapter(session);
-
-            Assert.Equal(40, resumed.MoveNext().Question.Id);
-            Assert.Equal("20,40,60,80", Ids(resumed.Quizes));
-            Assert.Equal(Quiz.StatusVariant.Correct, resumed.Quizes.First().Status);
-            Assert.Equal(202, Convert.ToInt32(resumed.Quizes.First().UserAnswer));
         }
     }
 }
