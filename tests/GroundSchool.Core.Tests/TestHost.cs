@@ -7,6 +7,9 @@ namespace GroundSchool.Core.Tests
     /// <summary>Starts the library as the example program does, on a fresh folder for each test.</summary>
     public static class TestHost
     {
+        /// <summary>Mono's CurrentUser registry store for the tests.</summary>
+        public static readonly string UserRegistry = NewFolder();
+
         static TestHost()
         {
             // Mono keeps the registry in files: the tests keep theirs apart from the user's. LocalMachine follows
@@ -14,7 +17,7 @@ namespace GroundSchool.Core.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", NewFolder());
             typeof(Microsoft.Win32.RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler")
                 .GetField("user_store", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, NewFolder());
+                .SetValue(null, UserRegistry);
         }
 
         public static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "groundschool-tests", Guid.NewGuid().ToString("N"))).FullName;

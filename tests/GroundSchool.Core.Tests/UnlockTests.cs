@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using GroundSchool.Core.DataModels.UserDatabase;
 using GroundSchool.Core.Ralrevia;
@@ -41,7 +40,7 @@ namespace GroundSchool.Core.Tests
             Assert.Equal("41", Registry.Load());
             Assert.False(unlock.IsCurrentGroupUnlocked);
             // stored in the tests' own registry, not in the user's
-            Assert.False(Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "registry", "CurrentUser", "software", "vb and vba program settings")));
+            Assert.True(Directory.Exists(Path.Combine(TestHost.UserRegistry, "CurrentUser", "software", "vb and vba program settings", "groundschool", "reg")));
 
             using (var server = new StandInServer(TestHost.NewFolder()))
             {
