@@ -205,6 +205,7 @@ namespace GroundSchool.Core
                 if (correctQuiz != null)
                 {
                     OnQuizChanged(new QuizEventArgs(correctQuiz.Id, true));
+                    if (quizes.IndexOf(correctQuiz) < session.Position) session.Position--;
                     quizes.Remove(correctQuiz);
                 }
             }

@@ -58,7 +58,7 @@ namespace GroundSchool.Core
                 IsFavorite = UserDatabase.Favorite.IsFavorite(question.Id),
                 IsMarked = UserDatabase.Mark.IsMarked(question.Id),
                 QuizType = (int)GetQuizType(),
-                AnswerId = Answer.Id,
+                AnswerId = Answer?.Id ?? -1,
                 UserAnswerId = UserAnswer?.Id ?? -1,
                 IsFirstAttemptCorrect = IsFirstAttemptCorrect,
             };

@@ -95,11 +95,11 @@ namespace GroundSchool.Core.StudyProgress
             var score60 = -1;
             var resultScore = -1;
 
-            if (sequence.Length > 20)
+            if (sequence.Length >= 20)
                 score20 = CalculateScoreOnSample(sequence.Substring(sequence.Length - 20, 20));
-            if (sequence.Length > 40)
+            if (sequence.Length >= 40)
                 score40 = CalculateScoreOnSample(sequence.Substring(sequence.Length - 40, 40));
-            if (sequence.Length > 60)
+            if (sequence.Length >= 60)
                 score60 = CalculateScoreOnSample(sequence.Substring(sequence.Length - 60, 60));
 
             if ((score20 >= 0) && (score40 >= 0) && (score60 >= 0))

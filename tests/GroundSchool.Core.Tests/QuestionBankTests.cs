@@ -65,6 +65,7 @@ namespace GroundSchool.Core.Tests
             Assert.Equal(new[] { "Aerodynamics Only 3 in demo mode", "Weather Only 1 in demo mode", "Navigation 0 in demo mode" },
                          chapters.Select(c => c.FormattedName).ToArray());
             Assert.Equal(new[] { 1, 2, 3 }, Chapter.GetIdsForSelectedOptions());
+            Assert.Equal(3, Question.CountForChapter(2, new System.Collections.Generic.List<QuestionFilter.ICriteria> { new QuestionFilter.NullCriteria() }));
             Assert.Equal("{\"id\":3,\"name\":\"Navigation\",\"formattedName\":\"Navigation 0 in demo mode\",\"questionCountText\":\"0 in demo mode\"," +
                          "\"groupId\":1,\"parentId\":0,\"score\":-1,\"children\":[]}", chapters[2].ToJson());
         }
@@ -96,6 +97,15 @@ namespace GroundSchool.Core.Tests
             Assert.Equal(2, AcsCode.Unspecified.QuestionCount);
             Assert.Equal(new[] { 20, 40 }, AcsCode.GetQuestionIdsByAcsId(3).OrderBy(i => i).ToArray());
             Assert.Equal(new[] { 20, 40, 80 }, AcsCode.GetListByNames(new[] { "PA.I.A" }).Select(c => c.Id).OrderBy(i => i).ToArray());
+
+            // a code listed before its parent, and selected leaves at different depths under one area
+            TestHost.MainSql("INSERT INTO ACS (ID, GroupID, ParentID, Code, Description, IsCompletedCode) VALUES " +
+                             "(7, 1, 1, 'PA.II', 'Navigation', 0), (6, 1, 7, 'PA.II.A', 'Charts', 0), (8, 1, 7, 'PA.II.K1', 'Pilotage', 1), (9, 1, 6, 'PA.II.A.K1', 'Sectional', 1)");
+            TestHost.MainSql("INSERT INTO QuestionsACS (QuestionID, ACSID) VALUES (60, 8), (100, 9)");
+            SessionManager.Current.AcsCodeIds = new System.Collections.Generic.List<int> { 3, 8, 9 };
+
+            var navigation = AcsCode.ListBySelectedOptions().Last();
+            Assert.Equal("PA.II 2 Checked", $"{navigation.Code} {navigation.QuestionCount} {navigation.State}");
         }
 
         [Fact]

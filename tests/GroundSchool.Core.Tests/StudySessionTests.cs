@@ -123,6 +123,20 @@ namespace GroundSchool.Core.Tests
             adapter.Grade();
             Assert.Equal(new[] { retried.Id }, removed.ToArray());
             Assert.Empty(adapter.Quizes);
+
+            // grading after stepping back drops the earlier unsolved quiz and stays on the current one
+            adapter = Begin(StudyMode.Variant.Learning);
+            adapter.MoveNext();
+            adapter.QuizSolved(201);
+            adapter.QuizSolved(202);
+            foreach (var answer in new[] { 401, 601 })
+            {
+                adapter.MoveNext();
+                adapter.QuizSolved(answer);
+            }
+            Assert.Equal(40, adapter.MovePrevious().Question.Id);
+            adapter.Grade();
+            Assert.Equal(40, adapter.CurrentQuiz.Question.Id);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace GroundSchool.Core.DataModels
         {
             if (criteries != null)
             {
-                return Filter(criteries).Length;
+                return Filter(criteries, SessionManager.Current.TestId).Count(q => q.ChapterId == chapterId);
 
             }
             else

@@ -96,7 +96,7 @@ namespace GroundSchool.Core.DataModels
                         result = string.Format("Only {0} in demo mode", QuestionCount);
                 }
                 else
-                    result = "0 in demo mode";
+                    result = UnlockManager.Instance.IsCurrentGroupUnlocked ? "0" : "0 in demo mode";
 
                 return result;
             }

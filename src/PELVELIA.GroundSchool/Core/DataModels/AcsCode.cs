@@ -167,7 +167,7 @@ namespace GroundSchool.Core.DataModels
 
 			foreach (var id in GetListWithParents(selectedCodeIds.ToArray()).Select(x => x.Id))
 			{
-				var isChecked = keyedCodes[id].Children.All(x => codeStateCache[x.Id] == AcsState.Checked);
+				var isChecked = keyedCodes[id].Children.Flatten(x => x.Children).Where(x => x.Children.Count == 0).All(x => codeStateCache[x.Id] == AcsState.Checked);
 				codeStateCache[id] = isChecked ? AcsState.Checked : AcsState.Indeterminate;
 			}
 
@@ -221,9 +221,10 @@ namespace GroundSchool.Core.DataModels
 					questionCountCache[codesKeyId] = questionCountsForAcsCodes[codesKeyId];
 			}
 
+			var ownQuestionCounts = new Dictionary<int, int>(questionCountCache);
 			foreach (var codesKeyId in keyedCodes.Keys)
 			{
-				var childrenQuestionSum = keyedCodes[codesKeyId].Children.Flatten(x => x.Children).Sum(x => questionCountCache[x.Id]);
+				var childrenQuestionSum = keyedCodes[codesKeyId].Children.Flatten(x => x.Children).Sum(x => ownQuestionCounts[x.Id]);
 				questionCountCache[codesKeyId] = questionCountCache[codesKeyId] + childrenQuestionSum;
 			}
 
