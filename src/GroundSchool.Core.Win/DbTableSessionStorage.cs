@@ -63,14 +63,14 @@ namespace GroundSchool.Core
             
             var sessionId = session.Id.Value;
             var chapterIds = studySession.ChapterIds;
-            if (studySession?.ChapterIds.Count > 0)
+            if (chapterIds != null)
             {
                 // Store Chapters
                 SessionChapter.UpdateChapters(chapterIds.ToArray(), sessionId);
             }
 
             var acsCodeIds = studySession.AcsCodeIds;
-            if (studySession?.AcsCodeIds.Count > 0)
+            if (acsCodeIds != null)
             {
                 // Store ACS
                 SessionAcsCode.UpdateAcsCodes(acsCodeIds.ToArray(), sessionId);
@@ -114,7 +114,7 @@ namespace GroundSchool.Core
             resultSession.Position = session.Position;
             resultSession.AutoStackMoveTest = session.AutoStackMoveTest;
             resultSession.AutoStackMoveLearning = session.AutoStackMoveLearning;
-            resultSession.EnabledStacks = session.EnabledStacks.Split(',').Select(x => Convert.ToInt32(x)).ToList();
+            resultSession.EnabledStacks = session.EnabledStacks.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => Convert.ToInt32(x)).ToList();
             resultSession.SoundOn = session.SoundOn;
             resultSession.SelectTestByDefault = session.SelectTestByDefault;
             resultSession.Synchronized = session.Synchronized;

@@ -240,7 +240,7 @@ namespace GroundSchool.Core
         public static long GetUniqueId()
         {
             var dtAsLong = long.MinValue;
-            long.TryParse(DateTime.Now.ToString("MMddhhmmssFFF"), out dtAsLong);
+            long.TryParse(DateTime.Now.ToString("MMddHHmmssfff"), out dtAsLong);
             return dtAsLong;
         }
     }

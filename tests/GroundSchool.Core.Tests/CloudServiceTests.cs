@@ -122,6 +122,8 @@ namespace GroundSchool.Core.Tests
 
             await licence.LogOutAsync();
             Assert.Equal("  0", $"{UserSetting.Email} {UserSetting.Password} {UserSetting.CurrentUserId}");
+            new User { Email = "pilot@example.com" }.Connect();
+            Assert.Equal(7, UserSetting.CurrentUserId);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -35,7 +36,9 @@ namespace GroundSchool.Core.Tests
         {
             var session = Studied();
             session.Name = "Aerodynamics";
+            var before = DateTime.Now;
             var id = await Service.SaveAsync(session);
+            Assert.InRange(id, long.Parse(before.ToString("MMddHHmmssfff")), long.Parse(DateTime.Now.ToString("MMddHHmmssfff")));
 
             var listed = (await Service.GetLocalListAsync()).Single();
             Assert.Equal(new object[] { id, "Aerodynamics", "Private Pilot" }, new object[] { listed.Id, listed.Name, listed.GroupName });
@@ -70,6 +73,10 @@ namespace GroundSchool.Core.Tests
             Assert.NotSame(session, loaded);
             Assert.Equal(new object[] { StudyMode.Variant.Learning, "2,4", 1, 0, 0, 0 }, new object[] { StudyMode.GetStudyModeVariant(loaded.StudyMode),
                 string.Join(",", loaded.EnabledStacks), loaded.ChapterIds.Single(), loaded.Questions.Length, loaded.Quizes.Count, loaded.Position });
+            loaded.EnabledStacks = new List<int>();
+            SessionManager.SaveDefault();
+            SessionManager.LoadDefault();
+            Assert.Empty(SessionManager.Current.EnabledStacks);
 
             Assert.True(SessionManager.IsAutosaveExists);
             Assert.Empty(await Service.GetLocalListAsync());

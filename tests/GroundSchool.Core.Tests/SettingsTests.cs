@@ -22,6 +22,9 @@ namespace GroundSchool.Core.Tests
             Assert.Equal(60, Setting.NumberOfQuestions);
             Assert.Equal(120, Setting.AllowedMinutes);
             Assert.Equal(new[] { "PVT" }, RalreviaHelper.TextConstants.AVAILABLE_GROUPS);
+            TestHost.MainSql("DELETE FROM tblSettings WHERE SName='AppHomeUrl'");
+            Setting.ResetMemoization();
+            Assert.Equal("", Setting.HomeHostName);
         }
 
         [Fact]

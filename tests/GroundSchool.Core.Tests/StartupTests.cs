@@ -15,6 +15,8 @@ namespace GroundSchool.Core.Tests
         {
             Assert.True(File.Exists(DataManager.UserDbName));
             Assert.True(File.Exists(ApplicationData.Instance.GetFullPathInDbBackupFolder("GridComCtu_0.ocx")));
+            DSDatabase.Context["USER"].ExecuteNonQuery("UPDATE DATABASEPROPERTIES SET PROPERTYVALUE='4' WHERE PROPERTYNAME='SCHEMA_VERSION'");
+            new Database.Migrations.UserDbMigration().Migrate();
             Assert.Equal("6", DSDatabase.Context["USER"].GetScalar<string>("SELECT PROPERTYVALUE FROM DATABASEPROPERTIES WHERE PROPERTYNAME='SCHEMA_VERSION'"));
             Assert.Equal(SessionManager.DefaultSessionName, SessionManager.Current.Name);
             Assert.Equal(1, SessionManager.Current.TestId);

@@ -60,9 +60,8 @@ namespace GroundSchool.Core.DataModels
             var strDate = GetSettingValue("AppDateOfRelease", string.Empty, dbContext);
 
             var date = DateTime.MaxValue;
-            DateTime.TryParseExact(strDate, AppDateReleaseDateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
-
-            int.TryParse(date.ToString("yyyyMMddHH"), out version);
+            if (DateTime.TryParseExact(strDate, AppDateReleaseDateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                int.TryParse(date.ToString("yyyyMMddHH"), out version);
 
             return version;
         }
@@ -77,7 +76,8 @@ namespace GroundSchool.Core.DataModels
             
             var strDate = GetSettingValue("AppDateOfRelease", string.Empty, dbContext);
 
-            DateTime.TryParseExact(strDate, AppDateReleaseDateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
+            if (!DateTime.TryParseExact(strDate, AppDateReleaseDateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                date = DateTime.MaxValue;
 
             return date;
         }
@@ -202,8 +202,8 @@ namespace GroundSchool.Core.DataModels
         {
             get
             {
-                var uri = new Uri(HomeUrl);
-                return uri.Host;
+                Uri uri;
+                return Uri.TryCreate(HomeUrl, UriKind.Absolute, out uri) ? uri.Host : string.Empty;
             }
         }
 

@@ -102,6 +102,10 @@ namespace GroundSchool.Core.DataModels.UserDatabase {
             updateProgress = null;
             showUnpopulatedAcsCodes = null;
             definitionUnderline = null;
+            isCloudLoggedIn = null;
+            isAutoSync = null;
+            isStartup = null;
+            fitExplanationImage = null;
         }
 
         public static DateTime DateAcceptedTransferredToNewApp {
@@ -118,7 +122,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase {
                                         System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
-            set { UserSetting.SetSettingValue ("DATE_ACCEPTED_TRANSFERRED_TO_NEW", value.ToString ("yyyyMMddHH"), "USER"); }
+            set { UserSetting.SetSettingValue ("DATE_ACCEPTED_TRANSFERRED_TO_NEW", value.ToString ("yyyyMMddHH", CultureInfo.InvariantCulture), "USER"); }
         }
 
         private static string email;
@@ -223,7 +227,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase {
                 if (!isAutoSync.HasValue) {
                     isAutoSync = GetSettingValue ("IS_AUTO_SYNC", true);
 
-                    if (isAutoSync == false) {
+                    if (isAutoSync == true) {
                         isAutoSync = GetSettingValueForInstalledGroups ("IS_AUTO_SYNC", true);
                     }
                 }
@@ -240,10 +244,11 @@ namespace GroundSchool.Core.DataModels.UserDatabase {
         public static long CurrentUserId {
             get {
                 if (!currentUserId.HasValue) {
-                    currentUserId = UserSetting.GetSettingValue ("CURRENT_USER_ID", 0);
+                    long.TryParse (UserSetting.GetSettingValue ("CURRENT_USER_ID", "0"), out var storedUserId);
+                    currentUserId = storedUserId;
 
                     if (currentUserId == 0) {
-                        currentUserId = GetSettingValueForInstalledGroups ("CURRENT_USER_ID", 0);
+                        currentUserId = GetSettingValueForInstalledGroups ("CURRENT_USER_ID", 0L);
                     }
                 }
                 return currentUserId.Value;
@@ -631,7 +636,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase {
                 }
             }
             set {
-                dateAcceptedPrivacy = value.ToString ("yyyyMMddHH");
+                dateAcceptedPrivacy = value.ToString ("yyyyMMddHH", CultureInfo.InvariantCulture);
                 UserSetting.SetSettingValue ("DATE_ACCEPTED_PRIVACY", dateAcceptedPrivacy, "USER");
             }
         }
@@ -686,7 +691,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase {
                 }
             }
             set {
-                lastUpdateDate = value.ToString ("yyyyMMddHH");
+                lastUpdateDate = value.ToString ("yyyyMMddHH", CultureInfo.InvariantCulture);
                 UserSetting.SetSettingValue ("LAST_UPDATE_DATE", lastUpdateDate, "USER");
             }
         }
@@ -707,7 +712,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase {
                 }
             }
             set {
-                lastSyncDate = value.ToString ("yyyyMMddHH");
+                lastSyncDate = value.ToString ("yyyyMMddHH", CultureInfo.InvariantCulture);
                 UserSetting.SetSettingValue ("LAST_SYNC_DATE", lastSyncDate, "USER");
             }
         }

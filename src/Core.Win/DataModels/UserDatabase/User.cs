@@ -39,9 +39,14 @@ namespace GroundSchool.Core.DataModels.UserDatabase
 
 		public void Connect()
 		{
-			if (DSDatabase.Context["USER"].List<User>().FirstOrDefault(u => u.Email == Email) == null)
+			var user = DSDatabase.Context["USER"].List<User>().FirstOrDefault(u => u.Email == Email);
+			if (user == null)
 			{
 				DSDatabase.Context["USER"].Save(this);
+			}
+			else
+			{
+				Id = user.Id;
 			}
 
 			UserSetting.CurrentUserId = Id.Value;

@@ -50,7 +50,7 @@ namespace GroundSchool.Core.Database.Migrations
 			if (schemaVersion < 5)
 			{
 				DSDatabase.Context[contextName].ExecuteNonQuery("CREATE TABLE IF NOT EXISTS USER(ID INTEGER NOT NULL DEFAULT 0, EMAIL VARCHAR(255) NOT NULL DEFAULT '', FIRSTNAME VARCHAR(255) NOT NULL DEFAULT '', LASTNAME VARCHAR(255) NOT NULL DEFAULT '', PRIMARY KEY(ID))");
-				DSDatabase.Context[contextName].ExecuteNonQuery("INSERT INTO USER(ID, EMAIL) VALUES (?, ?)", User.DefaultId, User.DefaultName);
+				DSDatabase.Context[contextName].ExecuteNonQuery("INSERT OR IGNORE INTO USER(ID, EMAIL) VALUES (?, ?)", User.DefaultId, User.DefaultName);
 
 				AddColumnIfNotExists("MARK", "APPUSERID", "INTEGER", "0");
 				AddColumnIfNotExists("STACK", "APPUSERID", "INTEGER", "0");
