@@ -72,6 +72,7 @@ namespace GroundSchool.Core.Tests
         {
             var result = new RunwayCrosswinds().Calculate(new E6BConfiguration { Heading = 360, WindDirection = 330, WindSpeed = 20 });
             Assert.Equal(10, result.Crosswind);
+            Assert.Equal(17, result.GroundSpeed);
         }
 
         [Fact]
@@ -98,12 +99,22 @@ namespace GroundSchool.Core.Tests
             Assert.Equal(348, result.Heading);
             Assert.Equal(98, result.GroundSpeed);
             Assert.Equal(-12, result.WindCorrection);
+
+            // a crosswind stronger than the airspeed leaves no heading to hold
+            result = new HeadingWindCorrection().Calculate(new E6BConfiguration { Course = 360, Airspeed = 100, WindDirection = 270, WindSpeed = 120 });
+            Assert.Equal("0 0 0", $"{result.Heading} {result.GroundSpeed} {result.WindCorrection}");
         }
 
         [Fact]
         public void MagneticVariationUSA()
         {
             Assert.Equal(-8.5, new MagneticVariationUSA().Calculate(new E6BConfiguration { LatitudeDegree = 40, LatitudeMinute = 30, LongitudeDegree = 100 }).MagneticVariation);
+        }
+
+        [Fact]
+        public void MagneticVariationEurope()
+        {
+            Assert.Equal(2.4, new MagneticVariationEurope().Calculate(new E6BConfiguration { LatitudeDegree = 51, LatitudeMinute = 30 }).MagneticVariation);
         }
     }
 }

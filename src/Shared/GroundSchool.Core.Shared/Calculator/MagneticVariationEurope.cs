@@ -18,7 +18,7 @@ namespace GroundSchool.Core.Calculator
             - 0.507385322418858  * longitude
             + 0.00753170031703826  * Math.Pow(longitude,2)
             - 0.0154348808069955  * latitude * longitude
-            - Math.Exp(8.07756425110592), 1);
+            - 8.07756425110592, 1);
 
             return result;
         }

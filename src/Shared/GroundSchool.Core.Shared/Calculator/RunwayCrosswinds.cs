@@ -20,7 +20,7 @@ namespace GroundSchool.Core.Calculator
             result.Crosswind = Math.  Round(crosswind);
 
             // corrects calculates the groundspeed relattive to the position of the wind and runway
-            result.GroundSpeed = Math.Round(e6bc.WindSpeed - crosswind);
+            result.GroundSpeed = Math.Round(e6bc.WindSpeed * Math.Cos(ab));
 
             return result;
         }

@@ -50,6 +50,7 @@ namespace GroundSchool.Core.Calculator
             Heading = 0;
             WindSpeed = 0;
             WindDirection = 0;
+            WindCorrection = 0;
 
             LatitudeDegree = 0;
             LatitudeMinute = 0;

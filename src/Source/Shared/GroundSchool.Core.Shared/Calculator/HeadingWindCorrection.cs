@@ -18,9 +18,10 @@ namespace GroundSchool.Core.Calculator
 
             // Correcting heading calculations
             double X = (e6bc.WindSpeed / e6bc.Airspeed) * Math.Sin(windDirection - heading);
-            if(Math.Abs(X) > 1) 
+            if(Math.Abs(X) > 1 || double.IsNaN(X)) 
             {
-                e6bc.Heading = 0;
+                result.Heading = 0;
+                return result;
             }
 
             // Assing corrected value
