@@ -30,7 +30,7 @@ namespace GroundSchool.Core.Tests
             Assert.Contains(": PAR-0020 </li><li>", explanation);
             Assert.Contains(": PLT242 - Principles of flight</li><li>", explanation);
             Assert.Matches("&QID=20&AO=ABC&appid=26&gid=1&lu=01/01/2024&qa=[0-9a-f]{32}'", explanation);
-            Assert.Contains("&TESTAB=PAR&TESTNAME=Private Pilot Airplane&appid=26'", explanation);
+            Assert.Contains("&TESTAB=PAR&TESTNAME=Private+Pilot+Airplane&appid=26'", explanation);
             Assert.Contains("<div class='alert alert-warning'>", explanation);
 
             adapter.QuizSolved(201);

@@ -65,5 +65,17 @@ namespace GroundSchool.Core.Tests
             Assert.Equal("Stacks sort questions.", TextConstants.QUESTION_STACKS_HELP_TEXT);
             Assert.Equal(new DateTime(2023, 5, 6, 7, 8, 9), TextConstants.MOBILE_PRIVACY_POLICY_LASTMOD);
         }
+
+        [Fact]
+        public void ADrivingAppWithoutAnAboutTextShowsTheTakingText()
+        {
+            TestHost.MainSql("UPDATE tblSettings SET SValue='DRIVE' WHERE SName='AppFamilyName'");
+            Rows("('TAKING', 'Book at <%CATSURL%>', 0, 0, NULL)");
+            Setting.ResetMemoization();
+            RalreviaHelper.ResetMemoization();
+
+            Assert.Equal("Book at http://www.catstest.com", TextConstants.TAKINGHTML);
+            Assert.Equal("Book at http://www.catstest.com", TextConstants.ABOUTTESTHTML);
+        }
     }
 }

@@ -7,6 +7,7 @@ using TinyIoC;
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
@@ -122,7 +123,7 @@ namespace GroundSchool.Core
 
             if (UnlockManager.Instance.IsCurrentGroupUnlocked)
             {
-                reportIssueUrl += "&SNAME=" + UnlockManager.User.FullName + "&SEMAIL=" + UnlockManager.User.Email;
+                reportIssueUrl += "&SNAME=" + WebUtility.UrlEncode(UnlockManager.User.FullName) + "&SEMAIL=" + WebUtility.UrlEncode(UnlockManager.User.Email);
             }
 
             var singleSelectQuiz = quiz as SingleSelectQuiz;
@@ -137,7 +138,7 @@ namespace GroundSchool.Core
             var reported = string.Format("{0}&QID={1}&AO={2}&appid={3}&gid={4}&lu={5}&qa={6}", reportIssueUrl, questionId, possibleAnswers, Setting.VersionId, Setting.GroupId, Setting.DateOfRelease.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture), GetQuizHash(singleSelectQuiz));
 
             var test = Test.GetById(SessionManager.Current.TestId);
-            var examRequestUrl = string.Format("{0}&TESTAB={1}&TESTNAME={2}&appid={3}", reportIssueUrl, test.Abbreviation, test.Name, Setting.VersionId);
+            var examRequestUrl = string.Format("{0}&TESTAB={1}&TESTNAME={2}&appid={3}", reportIssueUrl, WebUtility.UrlEncode(test.Abbreviation), WebUtility.UrlEncode(test.Name), Setting.VersionId);
 
             var reportSection = new StringBuilder()
                                     .Append("<center>")

@@ -27,7 +27,7 @@ namespace GroundSchool.Core.DataModels
                     return Type.Folder;
                 }
 
-                var extension = Path.GetExtension(Url).Trim(new[] { '.' });
+                var extension = Path.GetExtension(Url).Trim(new[] { '.' }).ToLowerInvariant();
 
                 if (string.IsNullOrEmpty(extension))
                 {

@@ -127,7 +127,7 @@ namespace GroundSchool.Core.Ralrevia
                 get
                 {
                     var result = string.Empty;
-                    result = (Setting.IsDrivingFamily ? ABOUTTESTHTML : TAKING).Replace("<%CATSURL%>", "http://www.catstest.com").Replace("<%LASERGRADEURL%>", "http://www.lasergrade.com");
+                    result = (Setting.IsDrivingFamily && !string.IsNullOrEmpty(ABOUTWRITTEN) ? ABOUTTESTHTML : TAKING).Replace("<%CATSURL%>", "http://www.catstest.com").Replace("<%LASERGRADEURL%>", "http://www.lasergrade.com");
                     result = Images.RenderEmbeded(result);
 
                     return result;
@@ -316,7 +316,7 @@ namespace GroundSchool.Core.Ralrevia
                     result = result.Replace("<%ITEM_NAME_PLURAL%>", CLASSIFICATION_CODE_NAME_PLURAL);
 
                     var smCodes = SubjectMatterCode.GetAvailableList();
-                    if (smCodes.Length > 3)
+                    if (smCodes.Length >= 3)
                     {
                         for (int i = 0; i <= 2; i++)
                         {
@@ -1153,7 +1153,7 @@ namespace GroundSchool.Core.Ralrevia
             public static string E6B_WIND_CORRECTION_ANGLE => GetTextOrDefault(nameof(E6B_WIND_CORRECTION_ANGLE), "Wind Correction Angle");
             public static string E6B_COURSE_GS_WCA_LABEL => GetTextOrDefault(nameof(E6B_COURSE_GS_WCA_LABEL), "Course, Ground Speed, And Wind Correction Angle");
             public static string E6B_CALCULATE_C_GS_WCA => GetTextOrDefault(nameof(E6B_CALCULATE_C_GS_WCA), "Calculate Course, GS and WCA");
-            public static string E6B_CLEAR_C_GS_WCA => GetTextOrDefault(nameof(E6B_CLEAR_C_GS_WCA), "E6B_CLEAR_C_GS_WCA");
+            public static string E6B_CLEAR_C_GS_WCA => GetTextOrDefault(nameof(E6B_CLEAR_C_GS_WCA), "Clear Course, GS and WCA Values");
             public static string E6B_MV_USA_LABEL => GetTextOrDefault(nameof(E6B_MV_USA_LABEL), "Magnetic Variation (Continental USA) - ROUGH APPROXIMATION ONLY");
             public static string E6B_LATITUDE_ND_LABEL => GetTextOrDefault(nameof(E6B_LATITUDE_ND_LABEL), "Latitude (North Degrees)");
             public static string E6B_LONGITUDE_WD_LABEL => GetTextOrDefault(nameof(E6B_LONGITUDE_WD_LABEL), "Longitude (West Degrees)");

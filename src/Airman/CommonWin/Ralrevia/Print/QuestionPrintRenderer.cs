@@ -202,9 +202,9 @@ namespace GroundSchool.Core
 
             if (includeAnswerAndExplanation)
             {
+                content.Append("<td bgcolor='#CCCCCC' valign='TOP' width='50%'>");
                 if (correctAnswerLetter != string.Empty)
                 {
-                    content.Append("<td bgcolor='#CCCCCC' valign='TOP' width='50%'>");
                     content.AppendFormat("<font size='4'><b>Answer {0} is correct.</b></font><p></p><p>", correctAnswerLetter);
                 }
 
