@@ -13,19 +13,19 @@ namespace GroundSchool.Core.Calculator
 		public override E6BConfiguration Calculate(E6BConfiguration e6bc)  
         {
             // Calculate angles in radians
-            double heading = ConvertToRadians(e6bc.Course);			    
+            double course = ConvertToRadians(e6bc.Course);			    
 			double windDirection = ConvertToRadians(e6bc.WindDirection);
 
             // Correcting heading calculations
-            double X = (e6bc.WindSpeed / e6bc.Airspeed) * Math.Sin(windDirection - heading);
-            if(Math.Abs(X) > 1 || double.IsNaN(X)) 
+            double correctionSine = (e6bc.WindSpeed / e6bc.Airspeed) * Math.Sin(windDirection - course);
+            if(Math.Abs(correctionSine) > 1 || double.IsNaN(correctionSine)) 
             {
                 result.Heading = 0;
                 return result;
             }
 
             // Assing corrected value
-            double newHeading = heading + Math.Asin(X);
+            double newHeading = course + Math.Asin(correctionSine);
             if(newHeading < 0) 
             {
                 newHeading += 2*Math.PI;
@@ -40,13 +40,13 @@ namespace GroundSchool.Core.Calculator
             result.Heading = Math.Round(180 / Math.PI * newHeading);
 
             /* * GROUND SPEED* */
-            result.GroundSpeed = Math.Round(e6bc.Airspeed * Math.Sqrt(1 - Math.Pow(X, 2)) - (e6bc.WindSpeed * Math.Cos(windDirection - heading)));
+            result.GroundSpeed = Math.Round(e6bc.Airspeed * Math.Sqrt(1 - Math.Pow(correctionSine, 2)) - (e6bc.WindSpeed * Math.Cos(windDirection - course)));
 
-            double af = Math.Atan2((e6bc.WindSpeed * Math.Sin(newHeading - windDirection))
+            double correction = Math.Atan2((e6bc.WindSpeed * Math.Sin(newHeading - windDirection))
                     , e6bc.Airspeed - (e6bc.WindSpeed * Math.Cos(newHeading - windDirection)));
 
             /* * WIND CORRECTION * */
-            result.WindCorrection = Math.Round(180 / Math.PI * (af * -1));
+            result.WindCorrection = Math.Round(180 / Math.PI * (correction * -1));
 
             return result;
         }
