@@ -88,8 +88,7 @@ namespace GroundSchool.Core.DataModels
         {
             abbreviation = abbreviation.Trim().ToUpperInvariant();
 
-            var id = DSDatabase.RunSingleQuery<Test>(baseSqlQuery + " WHERE TESTABBR=?", new object[] { abbreviation });
-            return id;
+            return DSDatabase.RunSingleQuery<Test>(baseSqlQuery + " WHERE TESTABBR=?", new object[] { abbreviation });
         }
 
         public string ToJson()
