@@ -189,8 +189,7 @@ namespace GroundSchool.Core.DataModels
             else
                 countsFiltered = new Dictionary<int, int>();
 
-            Dictionary<int, int> countsNoneFiltered = new Dictionary<int, int>();
-            countsNoneFiltered = counts;
+            Dictionary<int, int> countsNoneFiltered = counts;
 
             foreach (Chapter entry in entries)
             {
