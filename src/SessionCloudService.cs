@@ -266,7 +266,7 @@ namespace GroundSchool.Core
                     }
                     return Result.Fail<string>(Task.Run(async () => await response?.Content?.ReadAsStringAsync()).Result);
                 },
-                (Dictionary<string, string>)null);
+                null);
 
             if (syncResult.IsFailure)
             {
