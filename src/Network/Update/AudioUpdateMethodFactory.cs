@@ -4,17 +4,13 @@ namespace GroundSchool.Core.Network.Update
 	{
 		public static IAudioUpdateMethod GetUpdateMethod(UpdateTask.AudioUpdateType updateTaskType)
 		{
-			IAudioUpdateMethod result;
 			switch (updateTaskType)
 			{
 				case UpdateTask.AudioUpdateType.Normal:
-					result = new NormalAudioUpdateMethod();
-					break;
+					return new NormalAudioUpdateMethod();
 				default:
-					result = new NormalAudioUpdateMethod();
-					break;
+					return new NormalAudioUpdateMethod();
 			}
-			return result;
 		}
 	}
 }
