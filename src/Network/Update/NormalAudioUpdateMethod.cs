@@ -81,7 +81,7 @@ namespace GroundSchool.Core.Network.Update
             var questionIds = GetQuestionIds();
 
             float updateStatus = 0.0f;
-            var numberOfSteps = (float)100.0 / questionIds.Count;
+            var progressPerStep = (float)100.0 / questionIds.Count;
 
             var totalCount = questionIds.Count;
             var currentCount = 0;
@@ -117,7 +117,7 @@ namespace GroundSchool.Core.Network.Update
 
                 // Update status bar
                 currentCount += 1;
-                updateStatus += numberOfSteps;
+                updateStatus += progressPerStep;
 
                 config.UpdateTaskUI.SetStatus(TaskStatus.Working,
                                           string.Format("Updating Audio File {0} of {1}", currentCount, totalCount), (int)updateStatus);
@@ -152,7 +152,7 @@ namespace GroundSchool.Core.Network.Update
             var deletedIds = GetDeleteIds();
 
             float updateStatus = 0.0f;
-            var numberOfSteps = (float)100.0 / deletedIds.Count;
+            var progressPerStep = (float)100.0 / deletedIds.Count;
 
             foreach (var deleteId in deletedIds)
             {
@@ -163,7 +163,7 @@ namespace GroundSchool.Core.Network.Update
                     DSFile.Delete(key);
                 }
 
-                updateStatus += numberOfSteps;
+                updateStatus += progressPerStep;
 
                 config.UpdateTaskUI.SetStatus(TaskStatus.Working, "Cleanup audio ...", (int)updateStatus);
             }

@@ -129,7 +129,7 @@ namespace GroundSchool.Core.Network.Update
 
             // Status
             float updateStatus = 0.0f;
-            var numberOfRecordsSteps = (float)100.0 / records.Count;
+            var progressPerRecord = (float)100.0 / records.Count;
 
             foreach (var record in records)
             {
@@ -149,7 +149,7 @@ namespace GroundSchool.Core.Network.Update
                 DSDatabase.Context[MainDbContext].ExecuteNonQuery(insertSql, parameters.ToArray());
 
                 // Update status bar
-                updateStatus += numberOfRecordsSteps;
+                updateStatus += progressPerRecord;
 
                 updateTaskUI.SetStatus(TaskStatus.Working,
                               string.Format("Updating tables {0} of {1} ...", currentStep, numberOfSteps), (int)updateStatus);
@@ -165,7 +165,7 @@ namespace GroundSchool.Core.Network.Update
 
             // Status
             float updateStatus = 0.0f;
-            var numberOfSteps = (float)100.0 / recordSet.Count;
+            var progressPerStep = (float)100.0 / recordSet.Count;
 
             foreach (var record in recordSet)
             {
@@ -178,7 +178,7 @@ namespace GroundSchool.Core.Network.Update
                 }
 
                 // Update status bar
-                updateStatus += numberOfSteps;
+                updateStatus += progressPerStep;
 
                 updateTaskUI.SetStatus(TaskStatus.Working, "Cleanup ...", (int)updateStatus);
             }
