@@ -15,9 +15,9 @@ namespace GroundSchool.Core.DataModels.UserDatabase
         {
             RemoveAllForSession(sessionId);
             var sql = new List<string>();
-            foreach (var chapterId in acsCodesIds)
+            foreach (var acsCodeId in acsCodesIds)
             {
-                sql.Add($"INSERT OR REPLACE INTO ACS (SESSIONID, ACSID) VALUES ({sessionId},{chapterId})");
+                sql.Add($"INSERT OR REPLACE INTO ACS (SESSIONID, ACSID) VALUES ({sessionId},{acsCodeId})");
             }
             DSDatabase.Context["USER"].RunBatch(sql);
         }
