@@ -48,8 +48,8 @@ namespace GroundSchool.Core.DataModels.UserDatabase
 
         public static HashSet<int> GetQuestionsCache()
         {
-            var guids = DSDatabase.Context["USER"].List<Favorite>().Where(x => x.SessionId == SessionManager.DefaultSessionId && x.UserId == UserSetting.CurrentUserId).Select(x => Convert.ToInt32(x.QuestionId)).ToList();
-            return guids.ToHashSet();
+            var questionIds = DSDatabase.Context["USER"].List<Favorite>().Where(x => x.SessionId == SessionManager.DefaultSessionId && x.UserId == UserSetting.CurrentUserId).Select(x => Convert.ToInt32(x.QuestionId)).ToList();
+            return questionIds.ToHashSet();
         }
 
         public static bool IsFavorite(int questionId, long sessionId, long userId)

@@ -58,8 +58,8 @@ namespace GroundSchool.Core.DataModels.UserDatabase
 
         public static HashSet<int> GetQuestionsCache()
         {
-            var guids = DSDatabase.Context["USER"].List<Mark>().Where(x => x.SessionId == SessionManager.DefaultSessionId && x.UserId == UserSetting.CurrentUserId).Select(x => Convert.ToInt32(x.QuestionId)).ToList();
-            return guids.ToHashSet();
+            var questionIds = DSDatabase.Context["USER"].List<Mark>().Where(x => x.SessionId == SessionManager.DefaultSessionId && x.UserId == UserSetting.CurrentUserId).Select(x => Convert.ToInt32(x.QuestionId)).ToList();
+            return questionIds.ToHashSet();
         }
 
         [PrimaryKey, AutoIncrement, Column("ID")]
