@@ -36,7 +36,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase
 
         public static bool IsAvailable
         {
-            get { return DSDatabase.Context["USER"].List<Audio>().Where(x => x.Status == 1).ToList().Count > 0; }
+            get { return DSDatabase.Context["USER"].List<Audio>().Where(x => x.Status == (int)StatusVariant.Available).ToList().Count > 0; }
         }
         public static Dictionary<int, string> EncryptedIdCacheMap
         {
