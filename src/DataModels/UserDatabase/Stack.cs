@@ -113,7 +113,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase
             
             var stackCount = new Dictionary<int, int>();
             // Currently we support 5 stacks in the app.
-            for (int i = 1; i <= MaxStackNumber; i++)
+            for (int i = MinStackNumber; i <= MaxStackNumber; i++)
             {
                 stackCount[i] = QuestionsFor(i, true).Length;
             }
@@ -130,7 +130,7 @@ namespace GroundSchool.Core.DataModels.UserDatabase
 
             var stackCount = new Dictionary<int, int>();
             // Currently we support 5 stacks in the app.
-            for (int i = 1; i <= MaxStackNumber; i++)
+            for (int i = MinStackNumber; i <= MaxStackNumber; i++)
             {
                 stackCount[i] = FavoritesQuestionsFor(i, true).Length;
             }
