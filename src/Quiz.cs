@@ -201,12 +201,12 @@ namespace GroundSchool.Core
                 && studyMode.QuestionsToAskVariant == StudyMode.QuestionsToAskOption.AllQuestions
                 && studyMode.KeepAskingVariant == StudyMode.KeepAskingOption.UntilEachCorrectOnce)
             {
-                var correctQuiz = quizes.Where(x => !x.IsSolved).FirstOrDefault();
-                if (correctQuiz != null)
+                var unsolvedQuiz = quizes.Where(x => !x.IsSolved).FirstOrDefault();
+                if (unsolvedQuiz != null)
                 {
-                    OnQuizChanged(new QuizEventArgs(correctQuiz.Id, true));
-                    if (quizes.IndexOf(correctQuiz) < session.Position) session.Position--;
-                    quizes.Remove(correctQuiz);
+                    OnQuizChanged(new QuizEventArgs(unsolvedQuiz.Id, true));
+                    if (quizes.IndexOf(unsolvedQuiz) < session.Position) session.Position--;
+                    quizes.Remove(unsolvedQuiz);
                 }
             }
 
@@ -233,11 +233,11 @@ namespace GroundSchool.Core
         public Question GetNextWrongQuestionAndUpdateStatus(Quiz.StatusVariant status)
         {
             // only unsolved or incorrectly answered
-            var question = quizes.Where(x => !x.IsCorrect).FirstOrDefault();
-            if (question == null) return null;
+            var wrongQuiz = quizes.Where(x => !x.IsCorrect).FirstOrDefault();
+            if (wrongQuiz == null) return null;
 
-            question.Status = status;
-            return question.Question;
+            wrongQuiz.Status = status;
+            return wrongQuiz.Question;
         }
 
         /// <summary>
