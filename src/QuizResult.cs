@@ -141,7 +141,7 @@ So, if you're just practicing and finding that you're running into time boundari
 
                 if (total > 0)
                 {
-                    TimeSpan TimePerQuestion = new TimeSpan((long)(ElapsedTime.Ticks / total));
+                    TimeSpan TimePerQuestion = new TimeSpan(ElapsedTime.Ticks / total);
                     timeBuilder.AppendFormat(" ({0} per question)", FormatTimeToDisplay(TimePerQuestion));
                 }
                 timeBuilder.Append(". ");
@@ -151,12 +151,12 @@ So, if you're just practicing and finding that you're running into time boundari
                 if (Unsolved > 0 && Asked > 0 && solved > 0 && !studyMode.IsLearningMode)
                 {
                     timeBuilder.AppendFormat("However, you left {0} {1} unanswered", Unsolved, Unsolved > 1 ? "questions" : "question");
-                    TimeSpan TimePerSolved = new TimeSpan((long)(ElapsedTime.Ticks / (solved)));
+                    TimeSpan TimePerSolved = new TimeSpan(ElapsedTime.Ticks / solved);
                     timeBuilder.AppendFormat(", so your actual time per answered question was actually {0} per question. ", FormatTimeToDisplay(TimePerSolved));
                 }
 
                 TimeSpan totalTime = new TimeSpan(0, Setting.AllowedMinutes, 0);
-                TimeSpan timePerQuestion = new TimeSpan((long)(totalTime.Ticks / Setting.NumberOfQuestions));
+                TimeSpan timePerQuestion = new TimeSpan(totalTime.Ticks / Setting.NumberOfQuestions);
                 timeBuilder.AppendFormat("The actual test allows {0} to answer {1} questions ({2} per question.)", FormatTimeToDisplay(totalTime), Setting.NumberOfQuestions, FormatTimeToDisplay(timePerQuestion));
 
                 return timeBuilder.ToString();
@@ -203,7 +203,7 @@ So, if you're just practicing and finding that you're running into time boundari
                         int solved = Correct + WrongWithoutUnsolved;
                         if (solved > 0)
                         {
-                            int correctWithoutUnsolved = (int)(((double)Correct / (double)solved) * 100);
+                            int correctWithoutUnsolved = (int)(((double)Correct / solved) * 100);
                             commentsBuilder.AppendFormat(@" If we ignore the questions that you left unanswered, your score would have been {0}% ({1} of {2} correct.) ", correctWithoutUnsolved, Correct, solved);
                         }
                     }
@@ -237,7 +237,7 @@ So, if you're just practicing and finding that you're running into time boundari
             total = quizes.Count;
             if (total != 0)
             {
-                Score = (int)((((double)Correct) / ((double)total)) * 100);
+                Score = (int)((((double)Correct) / total) * 100);
             }
 
             StudyAreas = new Dictionary<int, ResultChartEntry>();
