@@ -247,14 +247,14 @@ So, if you're just practicing and finding that you're running into time boundari
             IEnumerable<Question> questions = quizes.Select(x => x.Question);
             Dictionary<int, Chapter> Chapters = Chapter.GetList(questions.Select(x => x.ChapterId).Distinct().ToArray()).ToDictionary(x => x.Id);
 
-            var qeustionIds = questions.Select(x => x.Id).ToArray();
+            var questionIds = questions.Select(x => x.Id).ToArray();
 
-            var subjectMatterCodesCache = SubjectMatterCode.GetCacheByQuestionIds(qeustionIds);
+            var subjectMatterCodesCache = SubjectMatterCode.GetCacheByQuestionIds(questionIds);
 
             Dictionary<int, AcsCode> acsCodesCache = new Dictionary<int, AcsCode>();
 
             if (Setting.IsAcsCodesEnabled)
-                acsCodesCache = AcsCode.GetCacheByQuestionIds(qeustionIds);
+                acsCodesCache = AcsCode.GetCacheByQuestionIds(questionIds);
 
             foreach (Quiz quiz in quizes)
             {
