@@ -182,7 +182,7 @@ namespace GroundSchool.Core
             for (int i = 0; i < answers.Length; i++)
             {
                 var answer = answers[i];
-                var letter = ((char)((int)'A' + i)).ToString();
+                var letter = ((char)('A' + i)).ToString();
 
                 if (answer.IsCorrect)
                 {
@@ -292,7 +292,7 @@ namespace GroundSchool.Core
             for (int i = 0; i < dbAnswers.Length; i++)
             {
                 var answer = dbAnswers[i];
-                var letter = ((char)((int)'A' + i)).ToString();
+                var letter = ((char)('A' + i)).ToString();
                 if (answer.IsCorrect)
                 {
                     content.Append(letter);

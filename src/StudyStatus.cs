@@ -89,7 +89,7 @@ namespace GroundSchool.Core
             StringBuilder chapters = new StringBuilder();
             foreach (KeyValuePair<Int32, ResultChartEntry> pair in quizResult.StudyAreas)
             {
-                ResultChartEntry cd = pair.Value as ResultChartEntry;
+                ResultChartEntry cd = pair.Value;
                 chapters.Append("<chapter");
                 chapters.AppendFormat(" name=\"{0}\"", cd.Name.EscapeXml());
                 chapters.AppendFormat(" asked=\"{0}\"", cd.Total);

@@ -107,7 +107,7 @@ namespace GroundSchool.Core.StudyProgress
             else if ((score20 >= 0) && (score40 >= 0))
                 resultScore = (int)((0.65 * score20) + (0.35 * score40));
             else if (score20 >= 0)
-                resultScore = (int)(score20);
+                resultScore = score20;
 
             return resultScore;
         }
