@@ -21,7 +21,7 @@ namespace GroundSchool.Core
 
         protected string WrapBaseContent(string content)
         {
-            string sessionLogo = string.Empty;
+            string licenseeName = string.Empty;
 
             string basePrintBody = string.Format(
                 "<html>" +
@@ -80,7 +80,7 @@ namespace GroundSchool.Core
                 "<br>" +
                 "<br>" +
                 "</body>" +
-                "</html>", SessionManager.Current.TestName, Setting.HomeHostName, Setting.LicenseType, sessionLogo, content, DateTime.Now.Year);
+                "</html>", SessionManager.Current.TestName, Setting.HomeHostName, Setting.LicenseType, licenseeName, content, DateTime.Now.Year);
             return Images.RenderEmbeded(basePrintBody, schemeName);
         }
         protected string GetImageSrc(GroundSchool.Core.DataModels.Image image)

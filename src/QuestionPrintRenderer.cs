@@ -232,7 +232,7 @@ namespace GroundSchool.Core
                 {
                     smc = smCode.FormattedCodeDescription;
                 }
-                string right = string.Format("<li><font face ='Arial, Helvetica, sans-serif' size='4'>{0} Learning Statement Code: {1}</font></li>", Setting.FamilyName, smc);
+                string learningStatementCode = string.Format("<li><font face ='Arial, Helvetica, sans-serif' size='4'>{0} Learning Statement Code: {1}</font></li>", Setting.FamilyName, smc);
 
                 Chapter chapter = Chapter.GetById(question.ChapterId);
                 string sa = string.Empty;
@@ -241,7 +241,7 @@ namespace GroundSchool.Core
                     sa = string.Format("<li><font size='4' face='Arial, Helvetica, sans-serif'>Study Area: {0}</font></li>", chapter.Name);
                 }
 
-                content.AppendFormat("<p><font size ='4'><b>References</b></font></p><ul type=\"disc\">{0}{1}{2}</ul></td>", referencesBuffer.ToString(), right, sa);
+                content.AppendFormat("<p><font size ='4'><b>References</b></font></p><ul type=\"disc\">{0}{1}{2}</ul></td>", referencesBuffer.ToString(), learningStatementCode, sa);
             }
 
             content.Append("</tr></tbody></table></center>");
