@@ -76,7 +76,7 @@ namespace GroundSchool.Core
         public static string GetQuestionReview(Quiz quiz, string schemeName = "")
         {
 
-            var userAnswers = "<div class='review-question'>" + quiz.Question.GetText() + "</div>";
+            var reviewQuestion = "<div class='review-question'>" + quiz.Question.GetText() + "</div>";
 
             var singleSelectQuiz = quiz as SingleSelectQuiz;
 
@@ -106,7 +106,7 @@ namespace GroundSchool.Core
 
             var res = new StringBuilder()
                 .Append("<div class='alert alert-info correct-answer-section'>")
-                .Append("<div>" + userAnswers + "</div>")
+                .Append("<div>" + reviewQuestion + "</div>")
                 .Append($"<div>{answers}</div>")
                 .Append("</div>")
                 .Append("<div>" + ForQuiz(quiz, schemeName) + "</div>");

@@ -73,15 +73,15 @@ namespace GroundSchool.Core
                 var sectionId = 0;
                 string sectionName = string.Empty;
                 List<Image> images = new List<Image>();
-                foreach (var IRow in referenceImages)
+                foreach (var row in referenceImages)
                 {
                     if (string.IsNullOrEmpty(sectionName) || sectionId == 0)
                     {
-                        sectionId = Convert.ToInt32(IRow["FigureSectionID"]);
-                        sectionName = Convert.ToString(IRow["FigureSection"]);
+                        sectionId = Convert.ToInt32(row["FigureSectionID"]);
+                        sectionName = Convert.ToString(row["FigureSection"]);
                     }
 
-                    var img = Image.GetById(Convert.ToInt32(IRow["ID"]));
+                    var img = Image.GetById(Convert.ToInt32(row["ID"]));
                     images.Add(img);
                 }
                 var section = new ReferenceImageSection(sectionId, sectionName, images);
