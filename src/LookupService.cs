@@ -57,8 +57,7 @@ namespace GroundSchool.Core
                 criteriaList.Add(criteria);
             }            
 
-            var res = DataModels.Question.Filter(criteriaList, null);
-            return res;
+            return DataModels.Question.Filter(criteriaList, null);
         }
 
         public static DataModels.Question[] GetQuestionListForCriteria(IEnumerable<int> studyAreaIds, List<string> learningCodeList, 
@@ -110,8 +109,7 @@ namespace GroundSchool.Core
                 criteriaList.Add(criteria);
             }
 
-            var res = DataModels.Question.Filter(criteriaList, SessionManager.Current.TestId);
-            return res;
+            return DataModels.Question.Filter(criteriaList, SessionManager.Current.TestId);
         }
     }
 }
