@@ -112,7 +112,7 @@ namespace GroundSchool.Core
             ImageReferVariant = ImageReferOption.DontRefer;
             AutoStackMoveTest = true;
             AutoStackMoveLearning = false;
-            EnabledStacks = Enumerable.Range(1, 5).ToList();
+            EnabledStacks = Enumerable.Range(1, DataModels.UserDatabase.Stack.MaxStackNumber).ToList();
             SoundOn = true;
             SelectTestByDefault = false;
             IsSignoffEnabled = false;
